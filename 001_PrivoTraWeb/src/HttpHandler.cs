@@ -119,7 +119,7 @@ namespace PrivoTra.Web
 			string anPrefix = an + '.';
 			if (an.StartsWith("PrivoTra.Web", StringComparison.Ordinal))
 			{
-				an = an.Substring(15);
+				an = an.Substring(12);
 				if (string.IsNullOrEmpty(an))
 					an = ".";
 			}
@@ -330,7 +330,7 @@ namespace PrivoTra.Web
 			string anPath = commaSeparated[0];
 			if (anPath.StartsWith("PrivoTra.Web", StringComparison.Ordinal))
 			{
-				anPath = anPath.Substring(15);
+				anPath = anPath.Substring(12);
 				if (string.IsNullOrEmpty(anPath))
 					anPath = ".";
 			}

@@ -7,7 +7,6 @@ using PrivoTra.Web.Serialization;
 using System.Web.UI.Design;
 using System.Drawing.Design;
 using System.Drawing;
-using PrivoTra.Design;
 using System.Globalization;
 
 namespace PrivoTra.Web {

@@ -26,6 +26,11 @@ namespace PrivoTra.Web
 		/// A style that is mostly gray.
 		/// </summary>
 		[JSDoc]
-		Gray
+		Gray,
+		/// <summary>
+		/// A plain style without a margin image.
+		/// </summary>
+		[JSDoc]
+		Opera
 	}
 }

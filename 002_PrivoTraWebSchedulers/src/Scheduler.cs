@@ -136,7 +136,7 @@ namespace PrivoTra.Web.Schedulers
 		DayOfWeek firstDayOfWeek = DayOfWeek.Monday;
 		string dateLabelFormat;
 		string dateLowLabelFormat;
-		FreeDays freeDays = FreeDays.Sunday | FreeDays.Saturday;
+		FreeDays freeDays = FreeDays.Weekend;
 		Color workDateColor = Color.Empty;
 		Color freeDateColor = Color.Red;
 		Color freeTimeColor = Color.LemonChiffon;
@@ -493,7 +493,7 @@ namespace PrivoTra.Web.Schedulers
 			return ea.LabelText;
 		}
 		[Category("Appearance")]
-		[DefaultValue(FreeDays.Saturday|FreeDays.Sunday)]
+		[DefaultValue(FreeDays.Weekend)]
 		[Description("Determines which days are holidays (do not contain working hours).")]
 		public FreeDays FreeDays
 		{

@@ -74,6 +74,13 @@ namespace PrivoTra.Web.Schedulers
         [JSDoc]
         Collapsed = 2
     }
+    /// <summary>
+    /// Free time modes in which display columns follow time one to one.
+    /// </summary>
+    internal static class FreeTimeModes
+    {
+        public const FreeTimeMode Compact = FreeTimeMode.Visible;
+    }
 # endregion
 # region ResourceSumMode enum
     /// <summary>
@@ -460,7 +467,19 @@ namespace PrivoTra.Web.Schedulers
         ///<summary>
         ///Modify item text
         ///</summary>
-        TextEdited = 6
+        TextEdited = 6,
+        /// <summary>
+        /// The item itself dragged by the user: the same changes as ChangeBegin, ChangeEnd and Move.
+        /// </summary>
+        DraggedBegin = ChangeBegin,
+        DraggedEnd = ChangeEnd,
+        Dragged = Move,
+        /// <summary>
+        /// A copy of the item dropped by the user, in the same order.
+        /// </summary>
+        CopyDraggedBegin = 7,
+        CopyDraggedEnd = 8,
+        CopyDragged = 9
     }
     /// <summary>
     /// Reasons reported for changes to a resource row, numbered from zero.

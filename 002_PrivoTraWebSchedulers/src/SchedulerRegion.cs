@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Globalization;
 using PrivoTra.Web.Schedulers.Design;
 using PrivoTra.Web.Serialization;
-using PrivoTra.Web.Schedulers.Serialization;
 using PrivoTra.Web.Schedulers.Properties;
 
 namespace PrivoTra.Web.Schedulers

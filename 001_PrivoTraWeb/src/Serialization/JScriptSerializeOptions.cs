@@ -17,5 +17,13 @@ namespace PrivoTra.Web.Serialization
 		/// A value is deserialized when auto-serialization process is executed.
 		/// </summary>
 		Deserializable = 0x02,
+		/// <summary>
+		/// A value computed on the server: it is sent to the browser and never read back.
+		/// </summary>
+		ReadOnly = Serializable,
+		/// <summary>
+		/// A value derived from others: it is sent to the browser and never read back.
+		/// </summary>
+		Value = Serializable,
 	}
 }

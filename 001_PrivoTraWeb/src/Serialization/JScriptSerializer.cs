@@ -88,10 +88,7 @@ namespace PrivoTra.Web.Serialization {
 
         foreach (var ser in list) {
           var jss = ser as JScriptSerializer;
-          if (jss != null) {
-            jss.Analyse();
-            jss.serializableAttribute.Initialize(jss);
-          }
+          if (jss != null) jss.AnalyseOnce();
         }
         
         return list;
@@ -1348,6 +1345,15 @@ namespace PrivoTra.Web.Serialization {
       return string.CompareOrdinal(x.Name, y.Name);
     };
     
+    private bool analysed;
+
+    private void AnalyseOnce() {
+      if (analysed) return;
+      analysed = true;
+      Analyse();
+      serializableAttribute.Initialize(this);
+    }
+
     /// <summary>
     /// Only the nearest base type carrying the attribute is chained in; its own chain covers
     /// further ancestors. The base part is read and written before this type's own members, and its
@@ -1360,6 +1366,9 @@ namespace PrivoTra.Web.Serialization {
         if (JScriptSerializableAttribute.Exists(baseType, false)) {
           if (!baseTypeProcessed) {
             var ser = (JScriptSerializer)FromType(baseType);
+            // A base of the same assembly may come later in the list; its events must be known
+            // before they are copied.
+            ser.AnalyseOnce();
             IJScriptSerializer baseSer = new BaseTypeSerializer(ser);
             serializeElements.Enqueue(baseSer);
             deserializeElements.Enqueue(baseSer);

@@ -28,7 +28,7 @@ namespace PrivoTra.Web.Serialization
 		}
 		public string CreateDeserializeScript(System.Text.StringBuilder script)
 		{
-			script.AppendLine("if(" + version + "!=t[idx[0]++])alert(ss+'" + ErrorInfo + "');");
+			script.AppendLine("if(" + version + "!=t[idx[0]++])alert(ss+" + JScriptTools.QuoteString(ErrorInfo) + ");");
 			return null;
 		}
 		public object DeserializeFromTable(IJScriptSerializerReader reader)
