@@ -707,7 +707,7 @@ namespace PrivoTra.Web
                         // <ObjectID>.response, and the script returned by GetCallbackResult is
                         // evaluated there.
                         return instance.Page.ClientScript.GetCallbackEventReference(instance,
-                            "v", instance.ObjectID + ".response", "");
+                            "v", instance.ObjectID + ".response", "\"\"");
                     },
                     progressCode = delegate(GoControl instance)
                     {

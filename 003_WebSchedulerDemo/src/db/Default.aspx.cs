@@ -169,7 +169,7 @@ namespace WebSchedulerDemo.db
             // spans.
             if (rec.IsParent_IDNull()) // format root row
             {
-                resourceRow.SumMode = ResourceRowSumMode.ItemsTimeUnion;
+                resourceRow.SumMode = ResourceRowSumMode.AllLevels;
                 resourceRow.SumText = "Sum items";
                 resourceRow.SumStyle.BackColor = System.Drawing.Color.Yellow;
                 resourceRow.SumStyle.HorizontalAlign = System.Web.UI.WebControls.HorizontalAlign.Center;
