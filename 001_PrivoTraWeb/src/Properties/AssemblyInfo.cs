@@ -13,3 +13,6 @@ using PrivoTra.Web.Serialization;
 [assembly: WebResource("PrivoTra.Web.Properties.MarginGray.gif", "image/gif")]
 [assembly: WebResource("PrivoTra.Web.Properties.Blue.background.gif", "image/gif")]
 [assembly: WebResource("PrivoTra.Web.Properties.Gray.background.gif", "image/gif")]
+
+[assembly: JScriptResource(1, "PrivoTra.Web.Scripts.Go.js")]
+[assembly: JScriptResource(2, "PrivoTra.Web.Scripts.Menu.js")]
