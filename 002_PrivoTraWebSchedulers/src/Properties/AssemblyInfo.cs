@@ -8,3 +8,5 @@ using PrivoTra.Web.Serialization;
 
 [assembly: WebResource("PrivoTra.Web.Schedulers.Properties.Expanded.jpg", "image/jpeg")]
 [assembly: WebResource("PrivoTra.Web.Schedulers.Properties.Collapsed.jpg", "image/jpeg")]
+
+[assembly: JScriptResource(100, "PrivoTra.Web.Schedulers.Scripts.Scheduler.js")]
