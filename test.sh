@@ -23,7 +23,7 @@ fi
 rm -f .unit.log
 
 if bash site.sh start; then
-  node --test tests/browser/ 2>&1 | tee .browser.log
+  node --test --test-concurrency=1 tests/browser/ 2>&1 | tee .browser.log
   bpassed=$(grep -E "^# pass [0-9]+" .browser.log | awk '{print $3}')
   bfailed=$(grep -E "^# fail [0-9]+" .browser.log | awk '{print $3}')
   passed=$((passed + ${bpassed:-0})); failed=$((failed + ${bfailed:-1}))

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace PrivoTra.Core
 {
@@ -47,13 +46,16 @@ namespace PrivoTra.Core
 			}
 		}
 
+		/// <summary>
+		/// The item stored under the key, or null when there is none.
+		/// </summary>
 		public T this[TKey key]
 		{
 			get
 			{
 				T item;
-				if (Map.TryGetValue(key, out item)) return item;
-				throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Key not found: {0}", key));
+				Map.TryGetValue(key, out item);
+				return item;
 			}
 		}
 
