@@ -3,11 +3,9 @@
 // stored (database row or XML file) and what the page shows after the callback.
 import { test, before, after } from 'node:test';
 import assert from 'node:assert/strict';
-import { execFileSync } from 'node:child_process';
 import { copyFileSync, readFileSync } from 'node:fs';
-import { chromium } from 'playwright-core';
+import { base, launch, psql } from './common.mjs';
 
-const base = process.env.SITE_URL || 'http://127.0.0.1:8090';
 const appData = new URL('../../003_WebSchedulerDemo/src/App_Data/', import.meta.url);
 const xmlFile = new URL('ProjectsPlanner.xml', appData);
 const paths = { db: '/db/Default.aspx', xml: '/xml/default.aspx' };
@@ -15,11 +13,7 @@ const kinds = ['db', 'xml'];
 let browser, page;
 
 before(async () => {
-    browser = await chromium.launch({
-        executablePath: '/usr/bin/chromium',
-        args: ['--headless', '--no-sandbox', '--disable-gpu', '--no-first-run', '--disable-background-networking',
-            '--disable-component-update', '--disable-sync'],
-    });
+    browser = await launch();
     page = await browser.newPage({ viewport: { width: 1200, height: 700 } });
     copyFileSync(new URL('DefaultsProjectsPlanner.xml', appData), xmlFile);
 });
@@ -29,8 +23,7 @@ after(() => browser.close());
 // Projects and items as stored by the page of the given kind; missing values are ''.
 function store(kind, file = xmlFile) {
     if (kind == 'db') {
-        const q = s => execFileSync('psql', ['-h', '127.0.0.1', '-p', process.env.PG_PORT || '5544', '-U', 'postgres', '-d', 'planner',
-            '-tA', '-F', '\t', '-c', s]).toString().split('\n').filter(Boolean).map(l => l.split('\t'));
+        const q = s => psql(s, '\t').split('\n').filter(Boolean).map(l => l.split('\t'));
         return {
             projects: q('SELECT "Project_ID", "Parent_ID", "Name", "Color", "Expanded" FROM "Projects" ORDER BY 1')
                 .map(([id, parent, name, color, exp]) => ({ id, parent, name, color, expanded: exp == 't' })),
@@ -245,8 +238,7 @@ test('job 6: the grid menu adds an item of N days at the clicked time and projec
         const added = item(kind, lastId(store(kind).items));
         assert.deepEqual([added.project, added.name, added.begin, added.end], ['5', 'New item', day, days(day, 3)], kind);
         assert.match((await boxAt(pt)).text, /New item/);
-        if (kind == 'db') execFileSync('psql', ['-h', '127.0.0.1', '-p', process.env.PG_PORT || '5544', '-U', 'postgres', '-d', 'planner',
-            '-c', `DELETE FROM "PlanItem" WHERE "PlanItem_ID" = ${added.id}`]);
+        if (kind == 'db') psql(`DELETE FROM "PlanItem" WHERE "PlanItem_ID" = ${added.id}`);
     }
 });
 

@@ -3,21 +3,15 @@
 // save, return to the planner and leave the change in the database or the XML file.
 import { test, before, after } from 'node:test';
 import assert from 'node:assert/strict';
-import { execFileSync } from 'node:child_process';
 import { copyFileSync, readFileSync } from 'node:fs';
-import { chromium } from 'playwright-core';
+import { base, launch, psql } from './common.mjs';
 
-const base = process.env.SITE_URL || 'http://127.0.0.1:8090';
 const appData = new URL('../../003_WebSchedulerDemo/src/App_Data/', import.meta.url);
 const xmlFile = new URL('ProjectsPlanner.xml', appData);
 let browser, page;
 
 before(async () => {
-    browser = await chromium.launch({
-        executablePath: '/usr/bin/chromium',
-        args: ['--headless', '--no-sandbox', '--disable-gpu', '--no-first-run', '--disable-background-networking',
-            '--disable-component-update', '--disable-sync'],
-    });
+    browser = await launch();
     page = await browser.newPage();
     // The XML forms work on the working file, so each run starts it from the default plan.
     copyFileSync(new URL('DefaultsProjectsPlanner.xml', appData), xmlFile);
@@ -43,12 +37,6 @@ async function save(folder) {
     assert.equal(await page.locator('#Sch').count(), 1);
 }
 
-// One row of a query on the planner database, fields separated by |.
-function sql(query) {
-    return execFileSync('psql', ['-h', '127.0.0.1', '-p', process.env.PG_PORT || '5544', '-U', 'postgres', '-d', 'planner',
-        '-tA', '-c', query]).toString().trim();
-}
-
 // The element of the given table with the given ID in the XML file, as text.
 function xmlRow(table, idName, id) {
     const rows = readFileSync(xmlFile, 'utf8').match(new RegExp(`<${table}>[\\s\\S]*?</${table}>`, 'g'));
@@ -70,19 +58,19 @@ test('both planner pages load without a server error', async () => {
 
 test('project form saves name, description and colour (database)', async () => {
     await open('/db/Project.aspx?id=2');
-    assert.equal(await page.inputValue('#NameText'), sql('SELECT "Name" FROM "Projects" WHERE "Project_ID" = 2'));
+    assert.equal(await page.inputValue('#NameText'), psql('SELECT "Name" FROM "Projects" WHERE "Project_ID" = 2'));
     const name = `Design ${Date.now()}`, color = await otherColor();
     await page.fill('#NameText', name);
     await page.fill('#DescriptionText', 'Changed by the test');
     await page.selectOption('#ColorDropList', color);
     await save('db');
-    assert.equal(sql('SELECT "Name", "Description", "Color" FROM "Projects" WHERE "Project_ID" = 2'),
+    assert.equal(psql('SELECT "Name", "Description", "Color" FROM "Projects" WHERE "Project_ID" = 2'),
         `${name}|Changed by the test|${color}`);
 });
 
 test('item form saves name, dates, flags and colour; new item and id=null (database)', async () => {
     await open('/db/PlanItem.aspx?id=3');
-    assert.equal(await page.inputValue('#NameText'), sql('SELECT "Name" FROM "PlanItem" WHERE "PlanItem_ID" = 3'));
+    assert.equal(await page.inputValue('#NameText'), psql('SELECT "Name" FROM "PlanItem" WHERE "PlanItem_ID" = 3'));
     const name = `Backend ${Date.now()}`, color = await otherColor();
     const busy = !(await page.isChecked('#BusyCheck')), important = !(await page.isChecked('#ImportantCheck'));
     await page.fill('#NameText', name);
@@ -92,21 +80,21 @@ test('item form saves name, dates, flags and colour; new item and id=null (datab
     await page.setChecked('#ImportantCheck', important);
     await page.selectOption('#ColorDropList', color);
     await save('db');
-    assert.equal(sql('SELECT "Name", "DateBegin", "DateEnd", "Busy", "Important", "Color" FROM "PlanItem" WHERE "PlanItem_ID" = 3'),
+    assert.equal(psql('SELECT "Name", "DateBegin", "DateEnd", "Busy", "Important", "Color" FROM "PlanItem" WHERE "PlanItem_ID" = 3'),
         `${name}|2025-06-10 08:00:00|2025-06-19 16:00:00|${busy ? 't' : 'f'}|${important ? 't' : 'f'}|${color}`);
 
-    const count = sql('SELECT count(*) FROM "PlanItem"');
+    const count = psql('SELECT count(*) FROM "PlanItem"');
     await open('/db/PlanItem.aspx?id=null');
     assert.equal(await page.locator('#Sch').count(), 1);
-    assert.equal(sql('SELECT count(*) FROM "PlanItem"'), count);
+    assert.equal(psql('SELECT count(*) FROM "PlanItem"'), count);
 
     await open(`/db/PlanItem.aspx?dt=${Date.UTC(2025, 5, 11)}&row=5`);
     const newName = `New ${Date.now()}`;
     await page.fill('#NameText', newName);
     await save('db');
-    assert.equal(sql(`SELECT "Project_ID", "DateBegin", "DateEnd" FROM "PlanItem" WHERE "Name" = '${newName}'`),
+    assert.equal(psql(`SELECT "Project_ID", "DateBegin", "DateEnd" FROM "PlanItem" WHERE "Name" = '${newName}'`),
         '5|2025-06-11 00:00:00|2025-06-12 00:00:00');
-    sql(`DELETE FROM "PlanItem" WHERE "Name" = '${newName}'`);
+    psql(`DELETE FROM "PlanItem" WHERE "Name" = '${newName}'`);
 });
 
 test('project form saves name, description and colour (XML file)', async () => {

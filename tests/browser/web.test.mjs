@@ -3,17 +3,12 @@
 // WebTools.Trace.
 import { test, before, after, beforeEach } from 'node:test';
 import assert from 'node:assert/strict';
-import { chromium } from 'playwright-core';
+import { base, launch } from './common.mjs';
 
-const base = process.env.SITE_URL || 'http://127.0.0.1:8090';
 let browser, page, errors;
 
 before(async () => {
-    browser = await chromium.launch({
-        executablePath: '/usr/bin/chromium',
-        args: ['--headless', '--no-sandbox', '--disable-gpu', '--no-first-run', '--disable-background-networking',
-            '--disable-component-update', '--disable-sync'],
-    });
+    browser = await launch();
 });
 
 after(() => browser.close());
