@@ -3,13 +3,18 @@
 #   bash site.sh start    create the database when missing, start all three, print the address
 #   bash site.sh stop     stop all three
 # Ports: PG_PORT (5544, the port web.config names), FCGI_PORT (9090), WEB_PORT (8090).
-# Everything the site writes at run time goes to .run/.
+# Everything the site writes at run time goes to .run/ (the database too, where user postgres can reach it).
 set -e
 
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 RUN="$ROOT/.run"
 SITE="$ROOT/003_WebSchedulerDemo/src"
 PGDATA="$RUN/pg"
+# PostgreSQL runs as user postgres, who must reach its data folder: a checkout that user can't
+# reach (under /root, say) keeps the cluster in /var/tmp instead.
+if [ "$(id -u)" = 0 ] && ! runuser -u postgres -- test -x "$ROOT"; then
+    PGDATA="/var/tmp/privotra-pg-$(printf %s "$ROOT" | md5sum | cut -c1-8)"
+fi
 PGBIN=/usr/lib/postgresql/15/bin
 PG_PORT="${PG_PORT:-5544}"
 FCGI_PORT="${FCGI_PORT:-9090}"
