@@ -7,24 +7,75 @@ using NpgsqlTypes;
 namespace WebSchedulerDemo.PlanDataSetTableAdapters
 {
     /// <summary>
-    /// Reads and writes the "Projects" table of the planner database.
+    /// What both table adapters share: a connection to the planner database and a data adapter
+    /// whose commands the derived adapter sets. The adapter opens and closes the connection for
+    /// each call.
     /// </summary>
-    public class ProjectsTableAdapter : IDisposable
+    public abstract class PlanTableAdapter<TTable> : IDisposable where TTable : DataTable, new()
     {
-        NpgsqlConnection connection;
-        NpgsqlDataAdapter adapter;
+        protected readonly NpgsqlConnection connection;
+        protected readonly NpgsqlDataAdapter adapter = new NpgsqlDataAdapter();
 
-        /// <summary>
-        /// Opens nothing yet; the adapter opens and closes the connection for each call.
-        /// </summary>
-        public ProjectsTableAdapter()
+        protected PlanTableAdapter()
         {
             connection = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["PlannerConnectionString"].ConnectionString);
-            adapter = new NpgsqlDataAdapter();
+        }
 
+        /// <summary>
+        /// Adds the parameter of the key column, read from the row's original version.
+        /// </summary>
+        protected static void addKey(NpgsqlCommand command, string column)
+        {
+            command.Parameters.Add(new NpgsqlParameter(column, NpgsqlDbType.Integer, 0, column, ParameterDirection.Input, false, 0, 0, DataRowVersion.Original, null));
+        }
+
+        /// <summary>
+        /// All rows that the select command gives.
+        /// </summary>
+        public TTable GetData()
+        {
+            TTable table = new TTable();
+            adapter.Fill(table);
+            return table;
+        }
+
+        /// <summary>
+        /// The rows of the select whose key column holds the ID; the table is empty when there is none.
+        /// </summary>
+        protected TTable getDataByKey(string select, string key, int id)
+        {
+            NpgsqlCommand command = new NpgsqlCommand(select + " WHERE \"" + key + "\" = @" + key, connection);
+            command.Parameters.AddWithValue(key, id);
+            adapter.SelectCommand = command;
+            return GetData();
+        }
+
+        /// <summary>
+        /// Writes the added, changed and deleted rows of the table.
+        /// </summary>
+        public int Update(TTable table)
+        {
+            return adapter.Update(table);
+        }
+
+        public void Dispose()
+        {
+            adapter.Dispose();
+            connection.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Reads and writes the "Projects" table of the planner database.
+    /// </summary>
+    public class ProjectsTableAdapter : PlanTableAdapter<PlanDataSet.ProjectsDataTable>
+    {
+        const string select = "SELECT \"Project_ID\", \"Parent_ID\", \"Name\", \"Description\", \"Color\", \"Expanded\" FROM \"Projects\"";
+
+        public ProjectsTableAdapter()
+        {
             // Ordered by ID, so a parent comes before the sub-projects added after it.
-            adapter.SelectCommand = new NpgsqlCommand(
-                "SELECT \"Project_ID\", \"Parent_ID\", \"Name\", \"Description\", \"Color\", \"Expanded\" FROM \"Projects\" ORDER BY \"Project_ID\"", connection);
+            adapter.SelectCommand = new NpgsqlCommand(select + " ORDER BY \"Project_ID\"", connection);
 
             // The database assigns the ID; RETURNING copies it into the inserted row.
             adapter.InsertCommand = new NpgsqlCommand(
@@ -35,10 +86,10 @@ namespace WebSchedulerDemo.PlanDataSetTableAdapters
             adapter.UpdateCommand = new NpgsqlCommand(
                 "UPDATE \"Projects\" SET \"Parent_ID\" = @Parent_ID, \"Name\" = @Name, \"Description\" = @Description, \"Color\" = @Color, \"Expanded\" = @Expanded WHERE \"Project_ID\" = @Project_ID", connection);
             addValues(adapter.UpdateCommand);
-            adapter.UpdateCommand.Parameters.Add(new NpgsqlParameter("Project_ID", NpgsqlDbType.Integer, 0, "Project_ID", ParameterDirection.Input, false, 0, 0, DataRowVersion.Original, null));
+            addKey(adapter.UpdateCommand, "Project_ID");
 
             adapter.DeleteCommand = new NpgsqlCommand("DELETE FROM \"Projects\" WHERE \"Project_ID\" = @Project_ID", connection);
-            adapter.DeleteCommand.Parameters.Add(new NpgsqlParameter("Project_ID", NpgsqlDbType.Integer, 0, "Project_ID", ParameterDirection.Input, false, 0, 0, DataRowVersion.Original, null));
+            addKey(adapter.DeleteCommand, "Project_ID");
         }
 
         private static void addValues(NpgsqlCommand command)
@@ -51,33 +102,11 @@ namespace WebSchedulerDemo.PlanDataSetTableAdapters
         }
 
         /// <summary>
-        /// All projects.
-        /// </summary>
-        public PlanDataSet.ProjectsDataTable GetData()
-        {
-            PlanDataSet.ProjectsDataTable table = new PlanDataSet.ProjectsDataTable();
-            adapter.Fill(table);
-            return table;
-        }
-
-        /// <summary>
         /// The project with the given ID; the table is empty when there is none.
         /// </summary>
         public PlanDataSet.ProjectsDataTable GetDataByID(int id)
         {
-            NpgsqlCommand command = new NpgsqlCommand(
-                "SELECT \"Project_ID\", \"Parent_ID\", \"Name\", \"Description\", \"Color\", \"Expanded\" FROM \"Projects\" WHERE \"Project_ID\" = @Project_ID", connection);
-            command.Parameters.AddWithValue("Project_ID", id);
-            adapter.SelectCommand = command;
-            return GetData();
-        }
-
-        /// <summary>
-        /// Writes the added, changed and deleted rows of the table.
-        /// </summary>
-        public int Update(PlanDataSet.ProjectsDataTable table)
-        {
-            return adapter.Update(table);
+            return getDataByKey(select, "Project_ID", id);
         }
 
         /// <summary>
@@ -87,29 +116,18 @@ namespace WebSchedulerDemo.PlanDataSetTableAdapters
         {
             return adapter.Update(new DataRow[] { row });
         }
-
-        public void Dispose()
-        {
-            adapter.Dispose();
-            connection.Dispose();
-        }
     }
 
     /// <summary>
     /// Reads and writes the "PlanItem" table of the planner database.
     /// </summary>
-    public class PlanItemTableAdapter : IDisposable
+    public class PlanItemTableAdapter : PlanTableAdapter<PlanDataSet.PlanItemDataTable>
     {
-        NpgsqlConnection connection;
-        NpgsqlDataAdapter adapter;
+        const string select = "SELECT \"PlanItem_ID\", \"Project_ID\", \"Name\", \"DateBegin\", \"DateEnd\", \"Color\", \"Busy\", \"Important\" FROM \"PlanItem\"";
 
         public PlanItemTableAdapter()
         {
-            connection = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["PlannerConnectionString"].ConnectionString);
-            adapter = new NpgsqlDataAdapter();
-
-            adapter.SelectCommand = new NpgsqlCommand(
-                "SELECT \"PlanItem_ID\", \"Project_ID\", \"Name\", \"DateBegin\", \"DateEnd\", \"Color\", \"Busy\", \"Important\" FROM \"PlanItem\" ORDER BY \"PlanItem_ID\"", connection);
+            adapter.SelectCommand = new NpgsqlCommand(select + " ORDER BY \"PlanItem_ID\"", connection);
 
             adapter.InsertCommand = new NpgsqlCommand(
                 "INSERT INTO \"PlanItem\" (\"Project_ID\", \"Name\", \"DateBegin\", \"DateEnd\", \"Color\", \"Busy\", \"Important\") VALUES (@Project_ID, @Name, @DateBegin, @DateEnd, @Color, @Busy, @Important) RETURNING \"PlanItem_ID\"", connection);
@@ -119,10 +137,10 @@ namespace WebSchedulerDemo.PlanDataSetTableAdapters
             adapter.UpdateCommand = new NpgsqlCommand(
                 "UPDATE \"PlanItem\" SET \"Project_ID\" = @Project_ID, \"Name\" = @Name, \"DateBegin\" = @DateBegin, \"DateEnd\" = @DateEnd, \"Color\" = @Color, \"Busy\" = @Busy, \"Important\" = @Important WHERE \"PlanItem_ID\" = @PlanItem_ID", connection);
             addValues(adapter.UpdateCommand);
-            adapter.UpdateCommand.Parameters.Add(new NpgsqlParameter("PlanItem_ID", NpgsqlDbType.Integer, 0, "PlanItem_ID", ParameterDirection.Input, false, 0, 0, DataRowVersion.Original, null));
+            addKey(adapter.UpdateCommand, "PlanItem_ID");
 
             adapter.DeleteCommand = new NpgsqlCommand("DELETE FROM \"PlanItem\" WHERE \"PlanItem_ID\" = @PlanItem_ID", connection);
-            adapter.DeleteCommand.Parameters.Add(new NpgsqlParameter("PlanItem_ID", NpgsqlDbType.Integer, 0, "PlanItem_ID", ParameterDirection.Input, false, 0, 0, DataRowVersion.Original, null));
+            addKey(adapter.DeleteCommand, "PlanItem_ID");
         }
 
         private static void addValues(NpgsqlCommand command)
@@ -137,39 +155,11 @@ namespace WebSchedulerDemo.PlanDataSetTableAdapters
         }
 
         /// <summary>
-        /// All items.
-        /// </summary>
-        public PlanDataSet.PlanItemDataTable GetData()
-        {
-            PlanDataSet.PlanItemDataTable table = new PlanDataSet.PlanItemDataTable();
-            adapter.Fill(table);
-            return table;
-        }
-
-        /// <summary>
         /// The item with the given ID; the table is empty when there is none.
         /// </summary>
         public PlanDataSet.PlanItemDataTable GetDataByID(int id)
         {
-            NpgsqlCommand command = new NpgsqlCommand(
-                "SELECT \"PlanItem_ID\", \"Project_ID\", \"Name\", \"DateBegin\", \"DateEnd\", \"Color\", \"Busy\", \"Important\" FROM \"PlanItem\" WHERE \"PlanItem_ID\" = @PlanItem_ID", connection);
-            command.Parameters.AddWithValue("PlanItem_ID", id);
-            adapter.SelectCommand = command;
-            return GetData();
-        }
-
-        /// <summary>
-        /// Writes the added, changed and deleted rows of the table.
-        /// </summary>
-        public int Update(PlanDataSet.PlanItemDataTable table)
-        {
-            return adapter.Update(table);
-        }
-
-        public void Dispose()
-        {
-            adapter.Dispose();
-            connection.Dispose();
+            return getDataByKey(select, "PlanItem_ID", id);
         }
     }
 }
