@@ -251,9 +251,7 @@ namespace PrivoTra.Web {
         if (res != null) 
           writer.AddAttribute("on" + onClientNames[i], res);
       }
-      if (!string.IsNullOrEmpty(CssClass)) {
-        writer.AddAttribute(HtmlTextWriterAttribute.Class, CssClass);
-      }
+      // The base method writes the class attribute.
       base.AddAttributesToRender(writer, owner);
     }
 
@@ -367,11 +365,18 @@ namespace PrivoTra.Web {
           }
           sb.Append(s);
           sb.Append("']='");
-          sb.Append(styles[key]);
+          // As in ToAttributeString, the bare URL gets its url() wrapper only here.
+          if (key == "background-image") {
+            sb.Append("url(");
+            sb.Append(styles[key]);
+            sb.Append(')');
+          } else {
+            sb.Append(styles[key]);
+          }
           sb.Append("';");
         }
         if (!string.IsNullOrEmpty(CssClass)) {
-          sb.Append("e.style='");
+          sb.Append("e.className='");
           sb.Append(CssClass);
           sb.Append("';");
         }

@@ -37,7 +37,7 @@ namespace PrivoTra.Web
 		/// <param name="url">ナビゲート先の URL 文字列。</param>
 		public void Navigate(string url)
 		{
-			Navigate(new Uri(url));
+			Navigate(new Uri(url, UriKind.RelativeOrAbsolute));
 		}
 		/// <summary>
 		/// 指定されたページに対して、
@@ -56,7 +56,7 @@ namespace PrivoTra.Web
 		/// <param name="target">ナビゲート先のウィンドウ名。</param>
 		public void Navigate(string url, string target)
 		{
-			Navigate(new Uri(url), target);
+			Navigate(new Uri(url, UriKind.RelativeOrAbsolute), target);
 		}
 		/// <summary>
 		/// 指定された URL を、指定されたウィンドウに開きます。

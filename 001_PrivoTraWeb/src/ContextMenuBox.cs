@@ -101,10 +101,10 @@ namespace PrivoTra.Web
 		public string JScriptSerializeLinkedControlID()
 		{
 			// Yields a script literal: the quoted client ID of the linked control, or the bare
-			// word null when no ID is set or the page has no control with that ID.
+			// word null when no ID is set or the menu's naming container has no control with that ID.
 			if (LinkedControlID != null)
 			{
-				Control child = Page.FindControl(LinkedControlID);
+				Control child = NamingContainer.FindControl(LinkedControlID);
 				if (child != null)
 				{
 					return '"' + child.ClientID + '"';

@@ -51,7 +51,7 @@ namespace PrivoTra.Web
 				j++;
 				// Attribute values begin after '="', so the opening quote is skipped as well.
 				if (divV == '"') j++;
-				int k = data.IndexOf(divV, j + 1);
+				int k = data.IndexOf(divV, j);
 				string value = data.Substring(j, k - j);
 				map[key] = value;
 				i = k + 1;
@@ -131,8 +131,10 @@ namespace PrivoTra.Web
 			var s = new StringBuilder(data);
 			bool inChar = false;
 			bool inString = false;
-			// Removes spaces and line breaks everywhere, inside string literals too, because the
-			// quote flags are never read.
+			bool inComment = false;
+			// Removes the spaces and line breaks a browser may add to the function's text. Those
+			// inside string literals and comments, and those between two word characters (as in
+			// "return false"), belong to the values and stay. The text is read from its end.
 			int i = s.Length;
 			while (--i >= 0)
 			{
@@ -140,19 +142,31 @@ namespace PrivoTra.Web
 				switch (c)
 				{
 					case '\'':
-						inChar = !inChar;
+						if (!inString && !inComment && (i == 0 || s[i - 1] != '\\')) inChar = !inChar;
 						break;
 					case '"':
-						inString = !inString;
+						if (!inChar && !inComment && (i == 0 || s[i - 1] != '\\')) inString = !inString;
+						break;
+					case '/':
+						if (!inChar && !inString && i > 0 && s[i - 1] == '*') inComment = true;
+						break;
+					case '*':
+						if (inComment && i > 0 && s[i - 1] == '/') inComment = false;
 						break;
 					case '\r':
 					case '\n':
 					case ' ':
-						s.Remove(i, 1);
+						if (!inChar && !inString && !inComment
+							&& !(i > 0 && i + 1 < s.Length && isWordChar(s[i - 1]) && isWordChar(s[i + 1])))
+							s.Remove(i, 1);
 						break;
 				}
 			}
 			if (s.Length != data.Length) data = s.ToString();
+		}
+		private static bool isWordChar(char c)
+		{
+			return char.IsLetterOrDigit(c) || c == '_' || c == '$';
 		}
 
 		private void checkData()
@@ -166,7 +180,7 @@ namespace PrivoTra.Web
 			{
 				BuildScript(sb);
 				// Output no longer than "function(goc,e){}" counts as empty, and data stays "".
-				if (sb.Length > 13) data = sb.ToString();
+				if (sb.Length > 17) data = sb.ToString();
 			}
 			else
 			{
@@ -318,8 +332,8 @@ namespace PrivoTra.Web
 		public void CopyFrom(DataBag bag)
 		{
 			if (bag.IsEmpty) return;
-			data = null;
 			checkMaps();
+			data = null;
 			bag.checkMaps();
 			for (int i = 0; i < maps.Length; i++)
 				if (bag.maps[i] != null)
@@ -336,8 +350,8 @@ namespace PrivoTra.Web
 		public void MergeFrom(DataBag bag)
 		{
 			if (bag.IsEmpty) return;
-			data = null;
 			checkMaps();
+			data = null;
 			bag.checkMaps();
 			for (int i = 0; i < maps.Length; i++)
 				if (bag.maps[i] != null)

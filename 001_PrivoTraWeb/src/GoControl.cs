@@ -239,9 +239,9 @@ namespace PrivoTra.Web
             }
             set
             {
-                // Null or empty resets to the derived default. Any other value is stored trimmed,
-                // so " cal " becomes "cal".
-                if (string.IsNullOrEmpty(value))
+                // Null, empty or blank resets to the derived default. Any other value is stored
+                // trimmed, so " cal " becomes "cal".
+                if (string.IsNullOrWhiteSpace(value))
                     objectID = null;
                 else
                     objectID = value.Trim();

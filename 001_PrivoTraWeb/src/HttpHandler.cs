@@ -217,6 +217,8 @@ namespace PrivoTra.Web
 				}
 				else
 				{
+					// Not a reference: the marker is kept as it was written.
+					output.Append(prefixRef);
 					ptr = index;
 				}
 				index = js.IndexOf(prefixRef, ptr, StringComparison.Ordinal);
@@ -376,10 +378,14 @@ namespace PrivoTra.Web
 					break;
 			}
 		}
+		private const int maxArrowSize = 64;
 		private static void drawArrow(HttpContext context, string[] args)
 		{
 			int w = int.Parse(args[1], CultureInfo.InvariantCulture);
 			int h = int.Parse(args[2], CultureInfo.InvariantCulture);
+			// The controls ask for arrows a few pixels wide; a larger bitmap is refused.
+			if (w > maxArrowSize || h > maxArrowSize)
+				throw new HttpException(400, "Image size out of range");
 			System.Drawing.Color c;
 			if (char.IsDigit(args[3], 0))
 				c = System.Drawing.Color.FromArgb(int.Parse(args[3], CultureInfo.InvariantCulture));

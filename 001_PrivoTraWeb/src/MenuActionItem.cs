@@ -219,6 +219,8 @@ namespace PrivoTra.Web {
 				// the item to a URL action, with an empty frame name.
 				if (String.IsNullOrEmpty(value))
 					value = "";
+				// The script or command name of another action is no URL.
+				if (actionType != ActionType.Url) arg1 = null;
 				actionType = ActionType.Url;
 				arg2 = value;
 			}
@@ -262,6 +264,7 @@ namespace PrivoTra.Web {
 				// argument.
 				if (String.IsNullOrEmpty(value))
 					value = "";
+				if (actionType != ActionType.Command) arg1 = null;
 				actionType = ActionType.Command;
 				arg2 = value;
 			}

@@ -879,7 +879,7 @@ namespace PrivoTra.Web.Schedulers {
 					writer.Append("switch(v){");
 					for (int v = 0; v < sch.NumberOfCols; v++) {
 						DateTime dt = sch.CalcDateTime(v);
-						if (v == 0 || dt.Month == 1) {
+						if (v == 0 || dt.Year % 5 == 0) {
 							writer.Append("case ");
 							writer.Append(v);
 							writer.Append(":return'");

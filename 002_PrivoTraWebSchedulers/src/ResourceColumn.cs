@@ -182,9 +182,9 @@ namespace PrivoTra.Web.Schedulers {
         return System.Reflection.Missing.Value;
       if (ExpandImageUrl == null && CollapseImageUrl == null && NoExpandImageUrl == null)
         return control.Page.ClientScript.GetWebResourceUrl(typeof(Scheduler), "PrivoTra.Web.Schedulers.Properties.Expanded.jpg");
-      // When resolving gives back the same string, Missing.Value is returned and nothing is sent
-      // for it.
-      var url = control.Page.ResolveClientUrl(ExpandImageUrl);
+      // When resolving gives back the same string, or the URL is unset, Missing.Value is returned
+      // and nothing is sent for it.
+      var url = ExpandImageUrl == null ? null : control.Page.ResolveClientUrl(ExpandImageUrl);
       if (url == ExpandImageUrl)
         return System.Reflection.Missing.Value;
       return url;
@@ -212,7 +212,7 @@ namespace PrivoTra.Web.Schedulers {
         return System.Reflection.Missing.Value;
       if (ExpandImageUrl == null && CollapseImageUrl == null && NoExpandImageUrl == null)
         return control.Page.ClientScript.GetWebResourceUrl(typeof(Scheduler), "PrivoTra.Web.Schedulers.Properties.Collapsed.jpg");
-      var url = control.Page.ResolveClientUrl(CollapseImageUrl);
+      var url = CollapseImageUrl == null ? null : control.Page.ResolveClientUrl(CollapseImageUrl);
       if (url == CollapseImageUrl)
         return System.Reflection.Missing.Value;
       return url;

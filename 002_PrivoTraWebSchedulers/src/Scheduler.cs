@@ -2227,7 +2227,10 @@ namespace PrivoTra.Web.Schedulers
 			}
 			else
 			if( useLastDateTime)
+			{
 				FirstDateTime = dt1 - (dt2 - dt1);
+				LastDateTime = dt1;
+			}
 			else
 			if( FreeTimeMode == FreeTimeMode.Visible)
 				FirstDateTime = resolution.CalcDateTime( this, dt1, -NumberOfCols);

@@ -73,6 +73,29 @@ namespace PrivoTra.Tests
         }
 
         [Fact]
+        public void YearLabelsWithAFormatAreWrittenForEveryFifthYearAsOnTheServer()
+        {
+            var sch = new RulerScheduler { TimeResolution = TimeResolutions.Year, NumberOfCols = 12, DateLabelFormat = "{0:yyyy}" };
+            sch.FirstDateTime = new DateTime(2021, 1, 1);
+            sch.Columns.Add(new ResourceColumn());
+            string init = sch.Init();
+            var cases = System.Text.RegularExpressions.Regex.Matches(init.Substring(init.IndexOf("switch(v){")), @"case (\d+):return'(\d+)");
+            Assert.Equal("0:2021 4:2025 9:2030", string.Join(" ", cases.Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1] + ":" + m.Groups[2])));
+        }
+
+        [Fact]
+        public void TreeColumnWithOnlyOneImageSetIsSentToTheBrowser()
+        {
+            var sch = new Scheduler { ID = "s" };
+            new Page().Controls.Add(sch);
+            sch.Columns.Add(new ResourceColumn { ShowTree = true, CollapseImageUrl = "collapse.gif" });
+            sch.Columns.Add(new ResourceColumn { ShowTree = true, ExpandImageUrl = "expand.gif" });
+            string load = ((JScriptSerializer)JScriptSerializer.FromType(typeof(Scheduler))).SerializeToScript(sch, new JScriptSerializer.Parameters { Control = sch });
+            Assert.Contains("\"collapse.gif\"", load);
+            Assert.Contains("\"expand.gif\"", load);
+        }
+
+        [Fact]
         public void NextAndPreviousPageMoveTheWindowByItsLength()
         {
             var sch = new Scheduler { TimeResolution = TimeResolutions.OneDay, NumberOfCols = 35 };
@@ -81,6 +104,12 @@ namespace PrivoTra.Tests
             Assert.Equal(Monday.AddDays(35), sch.FirstDateTime);
             sch.PressPreviousPage();
             Assert.Equal(Monday, sch.FirstDateTime);
+
+            // With an end date instead of a column count, both ends move.
+            sch.LastDateTime = Monday.AddDays(10);
+            sch.PressPreviousPage();
+            Assert.Equal(Monday.AddDays(-10), sch.FirstDateTime);
+            Assert.Equal(Monday, sch.LastDateTime);
         }
 
         [Fact]

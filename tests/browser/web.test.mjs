@@ -96,6 +96,7 @@ test('WebTools.Trace output shows in the trace box, after a callback too', async
     assert.match(await page.textContent('#go_TraceBox'), /Page_Load:\s+postback=False/);
     await barItem('Menu', 'Trace on the server').click();
     await page.waitForFunction(() => /Command/.test(document.getElementById('go_TraceBox').textContent));
-    assert.match(await page.textContent('#go_TraceBox'), /callback=True\s+Command\s+"trace"\s+<x>/);
+    // The argument, a path, keeps its backslash.
+    assert.match(await page.textContent('#go_TraceBox'), /callback=True\s+Command\s+"trace"\s+<C:\\temp>/);
     assert.deepEqual(errors, []);
 });

@@ -39,13 +39,13 @@ namespace PrivoTra.Web.Serialization {
     }
 
     /// <summary>
-    /// The lookup runs outside the lock after FromAssembly has registered the type's assembly. A
-    /// type without the serializable attribute and no built-in serializer throws.
+    /// The lookup runs under the lock, through TryFromType, after FromAssembly has registered the
+    /// type's assembly. A type without the serializable attribute and no built-in serializer throws.
     /// </summary>
     public static IJScriptSerializer FromType(Type type) {
       FromAssembly(type.Assembly);
-      IJScriptSerializer ser;
-      if (serializers.TryGetValue(type, out ser)) return ser;
+      IJScriptSerializer ser = TryFromType(type);
+      if (ser != null) return ser;
       throw new InvalidOperationException(string.Format(
         CultureInfo.CurrentCulture,
         Resources.ExNonSerizalizedType, type
@@ -754,7 +754,10 @@ namespace PrivoTra.Web.Serialization {
         }
 
         var name = reader.Read();
-        return sers[name].Serializer.DeserializeFromTable(reader);
+        var obj = sers[name].Serializer.DeserializeFromTable(reader);
+        // A new object of a referenced list is kept, so later references to it find it.
+        if (referenced) reader.AddObject(obj);
+        return obj;
       }
 
       public string CreateSerializeScript(StringBuilder script, string expr) {
@@ -1241,7 +1244,7 @@ namespace PrivoTra.Web.Serialization {
         // is posted back instead. Otherwise the edited value is posted.
         return serializer.CreateSerializeScript(script,
           string.Format(CultureInfo.InvariantCulture, 
-            "svobj.{0}==svobj.{0}_prev?svobj.{0}_serv:svobj.{0}",
+            "(svobj.{0}==svobj.{0}_prev?svobj.{0}_serv:svobj.{0})",
             name));
       }
     }
@@ -1279,7 +1282,7 @@ namespace PrivoTra.Web.Serialization {
       }
 
       public string CreateSerializeScript(StringBuilder script, string expr) {
-        return expr+"+\"`\"";
+        return expr+'.'+name+"+\"`\"";
       }
     }
 

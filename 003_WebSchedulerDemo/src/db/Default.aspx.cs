@@ -317,7 +317,7 @@ namespace WebSchedulerDemo.db
         }
 
         // store scheduler item in db
-        private void saveItem(SchedulerItem schedulerItem)
+        private bool saveItem(SchedulerItem schedulerItem)
         {
             PlanDataSet.PlanItemRow rec = findPlanItem(schedulerItem);
 
@@ -332,6 +332,8 @@ namespace WebSchedulerDemo.db
                 else rec.Color = System.Drawing.ColorTranslator.ToHtml(schedulerItem.Style.BackColor);
             }
 
+            bool result = true;
+
             try
             {
                 using (PlanItemTableAdapter adapter = new PlanItemTableAdapter())
@@ -344,9 +346,12 @@ namespace WebSchedulerDemo.db
             catch (Exception ex)
             {
                 ErrorLabel.Text = ex.Message;
+                result = false;
             }
 
             Sch.RefreshClientControl();
+
+            return result;
         }
 
         // change item color
@@ -380,9 +385,9 @@ namespace WebSchedulerDemo.db
         {
             findPlanItem(Sch.ClickedItem).Delete(); // delete in data set
             // The data row is deleted first so that saving sends the delete; the item leaves the
-            // scheduler afterwards.
-            saveItem(Sch.ClickedItem); // save in db
-            Sch.ClickedItem.Row.Items.Remove(Sch.ClickedItem); // remove from scheduler row
+            // scheduler only after the database accepts it.
+            if (saveItem(Sch.ClickedItem)) // save in db
+                Sch.ClickedItem.Row.Items.Remove(Sch.ClickedItem); // remove from scheduler row
         }
 
         /// <summary>

@@ -60,8 +60,9 @@ namespace WebSchedulerDemo.db
                 {
                     // read row
                     table = adapter.GetDataByID(id);
-                    // The query by ID is expected to return one row; if the item has gone,
-                    // indexing the empty table throws.
+                    // The query by ID returns one row; an item that is gone leads back to the
+                    // planner.
+                    if (table.Rows.Count == 0) Response.Redirect("default.aspx");
                     row = table[0] as PlanDataSet.PlanItemRow;
                 }
 

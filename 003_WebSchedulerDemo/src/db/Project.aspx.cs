@@ -29,13 +29,14 @@ namespace WebSchedulerDemo.db
         {
             Response.Cache.SetCacheability(HttpCacheability.NoCache);
 
-            // id must be present and an integer; a project with that ID must exist, or indexing
-            // the result throws.
+            // id must be present and an integer; a project that is gone leads back to the planner.
             int id = Int32.Parse(Request["id"]); // get record id from URL
 
             using (ProjectsTableAdapter adapter = new ProjectsTableAdapter())
             {
-                row = adapter.GetDataByID(id)[0] as PlanDataSet.ProjectsRow;
+                PlanDataSet.ProjectsDataTable table = adapter.GetDataByID(id);
+                if (table.Rows.Count == 0) Response.Redirect("default.aspx");
+                row = table[0] as PlanDataSet.ProjectsRow;
             }
 
             IDLabel.Text = id.ToString();

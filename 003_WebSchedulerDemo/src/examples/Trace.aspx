@@ -26,7 +26,7 @@
         <p>Server code writes with WebTools.Trace; the text shows in the box at the bottom right, after the page loads and after each callback.</p>
         <go:MenuBox ID="Menu" runat="server" Horizontal="true" Width="300px" BackColor="#ACC8F6" OnCommand="Menu_Command">
             <Items>
-                <go:MenuActionItem Text="Trace on the server" CommandName="trace" CommandArgument="x" />
+                <go:MenuActionItem Text="Trace on the server" CommandName="trace" CommandArgument="C:\temp" />
             </Items>
         </go:MenuBox>
     </form>

@@ -48,6 +48,8 @@ namespace WebSchedulerDemo.xml
       {
         int id=int.Parse(Request["id"]);
         row=ds.PlanItem.FindByPlanItem_ID(id);
+        // An item that is gone leads back to the planner.
+        if (row==null) Response.Redirect("default.aspx");
         IDLabel.Text=id.ToString();
       }
 

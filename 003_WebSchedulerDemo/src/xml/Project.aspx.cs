@@ -22,9 +22,11 @@ namespace WebSchedulerDemo.xml
       fileName=MapPath("../App_Data/ProjectsPlanner.xml");
       if (System.IO.File.Exists(fileName)) ds.ReadXml(fileName);
 
-      // The id must be present and numeric; int.Parse throws otherwise.
+      // The id must be present and numeric; int.Parse throws otherwise. A project that is gone
+      // leads back to the planner.
       int id=int.Parse(Request["id"]);
       row=ds.Projects.FindByProject_ID(id);
+      if (row==null) Response.Redirect("default.aspx");
 
       IDLabel.Text=id.ToString();
       if (!IsPostBack)
