@@ -366,13 +366,7 @@ namespace PrivoTra.Web {
           sb.Append(s);
           sb.Append("']='");
           // As in ToAttributeString, the bare URL gets its url() wrapper only here.
-          if (key == "background-image") {
-            sb.Append("url(");
-            sb.Append(styles[key]);
-            sb.Append(')');
-          } else {
-            sb.Append(styles[key]);
-          }
+          sb.Append(key == "background-image" ? "url(" + styles[key] + ")" : styles[key]);
           sb.Append("';");
         }
         if (!string.IsNullOrEmpty(CssClass)) {
