@@ -153,7 +153,7 @@ namespace WebSchedulerDemo.db
         {
             // ResourceID holds the Project_ID as text, so the value must parse as an integer; the
             // result is null when no project has that ID.
-            return projectsTable.FindByProject_ID(int.Parse(row.ResourceID)) as PlanDataSet.ProjectsRow;
+            return projectsTable.FindByProject_ID(int.Parse(row.ResourceID));
         }
 
         // create scheduler row from dataset and format it
@@ -284,7 +284,7 @@ namespace WebSchedulerDemo.db
         {
             // ItemID holds PlanItem_ID as text and must parse as an integer; the result is null
             // when no item matches.
-            return itemsTable.FindByPlanItem_ID(int.Parse(it.ItemID)) as PlanDataSet.PlanItemRow;
+            return itemsTable.FindByPlanItem_ID(int.Parse(it.ItemID));
         }
 
         // create scheduler item and reformat it

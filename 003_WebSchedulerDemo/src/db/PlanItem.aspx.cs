@@ -63,7 +63,7 @@ namespace WebSchedulerDemo.db
                     // The query by ID returns one row; an item that is gone leads back to the
                     // planner.
                     if (table.Rows.Count == 0) Response.Redirect("default.aspx");
-                    row = table[0] as PlanDataSet.PlanItemRow;
+                    row = table[0];
                 }
 
                 IDLabel.Text = id.ToString(); // display ID

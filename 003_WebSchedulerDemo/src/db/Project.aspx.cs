@@ -36,7 +36,7 @@ namespace WebSchedulerDemo.db
             {
                 PlanDataSet.ProjectsDataTable table = adapter.GetDataByID(id);
                 if (table.Rows.Count == 0) Response.Redirect("default.aspx");
-                row = table[0] as PlanDataSet.ProjectsRow;
+                row = table[0];
             }
 
             IDLabel.Text = id.ToString();

@@ -150,7 +150,7 @@ namespace WebSchedulerDemo.xml
         {
             // ResourceID holds Project_ID as text and must parse as an integer; null when the
             // project is gone.
-            return ds.Projects.FindByProject_ID(int.Parse(row.ResourceID)) as PlanDataSet.ProjectsRow;
+            return ds.Projects.FindByProject_ID(int.Parse(row.ResourceID));
         }
 
         // create scheduler row from dataset and format it
@@ -257,7 +257,7 @@ namespace WebSchedulerDemo.xml
         // find item dataset row
         private PlanDataSet.PlanItemRow findPlanItem(SchedulerItem it)
         {
-            return ds.PlanItem.FindByPlanItem_ID(int.Parse(it.ItemID)) as PlanDataSet.PlanItemRow;
+            return ds.PlanItem.FindByPlanItem_ID(int.Parse(it.ItemID));
         }
 
         // create scheduler item and reformat it
