@@ -83,7 +83,7 @@ namespace WebSchedulerDemo.db
             }
         }
 
-        protected void SaveButton_Click(object sender, EventArgs be)
+        protected void SaveButton_Click(object sender, EventArgs e)
         {
             row.Name = NameText.Text;
             // The dates are parsed with the server culture, the same one that formatted them in

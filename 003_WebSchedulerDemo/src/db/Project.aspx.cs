@@ -51,7 +51,7 @@ namespace WebSchedulerDemo.db
             }
         }
 
-        protected void SaveButton_Click(object sender, EventArgs be)
+        protected void SaveButton_Click(object sender, EventArgs e)
         {
             row.Name = NameText.Text;
             row.Description = DescriptionText.Text;
