@@ -349,11 +349,11 @@ namespace WebSchedulerDemo.xml
         /// </summary>
         protected void DefaultDataLink_Click(object sender, EventArgs e)
         {
-            string fileName = MapPath("../App_Data/DefaultsProjectsPlanner.xml");
+            string defaultsFileName = MapPath("../App_Data/DefaultsProjectsPlanner.xml");
             // Clearing before the read stops the default rows from merging with the current ones.
             ds.Clear();
-            ds.ReadXml(fileName);
-            ds.WriteXml(this.fileName);
+            ds.ReadXml(defaultsFileName);
+            ds.WriteXml(fileName);
 
             Sch.Rows.Clear();
 
