@@ -187,7 +187,7 @@ namespace PrivoTra.Web
 		private const string prefixRef = "<% =";
 		private const string prefixResourceRef = "WebResource(\"";
 		private const string prefixImageRef = "Image(\"";
-		private const string sufixRef = "\") %>";
+		private const string suffixRef = "\") %>";
 
 		private static void PrepareFile(string js, StringBuilder output, System.Reflection.Assembly ass)
 		{
@@ -200,20 +200,20 @@ namespace PrivoTra.Web
 				if (js.Substring(index, prefixResourceRef.Length) == prefixResourceRef)
 				{
 					index += prefixResourceRef.Length;
-					int endQuote = js.IndexOf(sufixRef, index, StringComparison.Ordinal);
+					int endQuote = js.IndexOf(suffixRef, index, StringComparison.Ordinal);
 					string resName = js.Substring(index, endQuote - index);
 					output.Append(GetWebResourceUrl(ass, resName));
-					ptr = endQuote + sufixRef.Length;
+					ptr = endQuote + suffixRef.Length;
 				}
 				else if (js.Substring(index, prefixImageRef.Length) == prefixImageRef)
 				{
 					index += prefixImageRef.Length;
-					int endQuote = js.IndexOf(sufixRef, index, StringComparison.Ordinal);
+					int endQuote = js.IndexOf(suffixRef, index, StringComparison.Ordinal);
 					string imageRef = js.Substring(index, endQuote - index);
 					int imNamePos = imageRef.IndexOf('|');
 					string[] imArgs = imageRef.Substring(imNamePos + 1).Split('|');
 					output.Append(GetImagePath(imageRef.Substring(0, imNamePos), imArgs));
-					ptr = endQuote + sufixRef.Length;
+					ptr = endQuote + suffixRef.Length;
 				}
 				else
 				{

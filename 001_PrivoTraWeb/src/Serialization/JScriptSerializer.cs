@@ -1344,7 +1344,7 @@ namespace PrivoTra.Web.Serialization {
     private static Comparison<FieldInfo> NameComparerFieldInfo = delegate(FieldInfo x, FieldInfo y) {
       return string.CompareOrdinal(x.Name, y.Name);
     };
-    private static Comparison<PropertyInfo> NameComparerPropertiInfo = delegate(PropertyInfo x, PropertyInfo y) {
+    private static Comparison<PropertyInfo> NameComparerPropertyInfo = delegate(PropertyInfo x, PropertyInfo y) {
       return string.CompareOrdinal(x.Name, y.Name);
     };
     
@@ -1406,8 +1406,8 @@ namespace PrivoTra.Web.Serialization {
       }
 
       var propInfos = serializedType.GetProperties(defaultFlags);
-      Array.Sort(propInfos, NameComparerPropertiInfo);
-      Queue<PropertyInfo> lowPriotiry = null;
+      Array.Sort(propInfos, NameComparerPropertyInfo);
+      Queue<PropertyInfo> lowPriority = null;
       foreach (var propInfo in propInfos) {
         var attr = JScriptSerializableAttribute.Get(propInfo);
         if (attr != null) {
@@ -1415,14 +1415,14 @@ namespace PrivoTra.Web.Serialization {
           // чтобы свойства типа Font разрешались перед такими, как					  
           // CaptionFont			 
           if (attr.LowPriority) {
-            if (lowPriotiry == null) lowPriotiry = new Queue<PropertyInfo>();
-            lowPriotiry.Enqueue(propInfo);
+            if (lowPriority == null) lowPriority = new Queue<PropertyInfo>();
+            lowPriority.Enqueue(propInfo);
           } else analyseProperty(propInfo, attr);
         }
       }
 
-      if (lowPriotiry != null) {
-        foreach (var propInfo in lowPriotiry) {
+      if (lowPriority != null) {
+        foreach (var propInfo in lowPriority) {
           // The attribute is fetched again because only the PropertyInfo was queued.
           var attr = JScriptSerializableAttribute.Get(propInfo);
           analyseProperty(propInfo, attr);
