@@ -225,11 +225,11 @@ namespace PrivoTra.Web
 			// image.
 			if (MenuStyle != MenuBoxStyle.Opera)
 			{
-				string styleUrl = "go_menu24box_" + MenuStyle;
-				if (!Page.ClientScript.IsClientScriptBlockRegistered(typeof(ContextMenuBox), styleUrl))
+				string marginID = "go_menu24box_" + MenuStyle;
+				if (!Page.ClientScript.IsClientScriptBlockRegistered(typeof(ContextMenuBox), marginID))
 				{
-					Page.ClientScript.RegisterClientScriptBlock(typeof(ContextMenuBox), styleUrl, "", false);
-					writer.AddAttribute("id", styleUrl);
+					Page.ClientScript.RegisterClientScriptBlock(typeof(ContextMenuBox), marginID, "", false);
+					writer.AddAttribute("id", marginID);
 					writer.AddAttribute("style", "display:none;height:0;width:0");
 					writer.AddAttribute("src", Page.ClientScript.GetWebResourceUrl(typeof(ContextMenuBox), "PrivoTra.Web.Properties.Margin" + MenuStyle + ".gif"));
 					writer.RenderBeginTag(HtmlTextWriterTag.Img);

@@ -159,10 +159,10 @@ namespace PrivoTra.Web
 
 			// Web スクリプトのリソースは、組み替える必要がある。
 			StringBuilder builder = new StringBuilder();
-			foreach (Serialization.IJScriptSerializerBuilder sb
+			foreach (Serialization.IJScriptSerializerBuilder serializerBuilder
 				in Serialization.JScriptSerializer.FromAssembly(ass))
 			{
-				sb.CreateScripts(builder);
+				serializerBuilder.CreateScripts(builder);
 			}
 			Serialization.JScriptResourceAttribute[] jsResArray
 				= (Serialization.JScriptResourceAttribute[])

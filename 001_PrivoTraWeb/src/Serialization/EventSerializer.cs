@@ -109,10 +109,10 @@ namespace PrivoTra.Web.Serialization {
                     throw new ArgumentNullException("value");
                 if (writer == null)
                     throw new ArgumentNullException("writer");
-                ClientEventInfo firstHandler = (ClientEventInfo)pi.GetValue(value, null);
+                ClientEventInfo clientEvent = (ClientEventInfo)pi.GetValue(value, null);
                 string info = null;
-                if (firstHandler != null)
-                    info = firstHandler.ToJavaString((IUrlResolutionService)value);
+                if (clientEvent != null)
+                    info = clientEvent.ToJavaString((IUrlResolutionService)value);
                 if (info == null)
                     info = "";
                 writer.Write(info);

@@ -793,13 +793,13 @@ namespace PrivoTra.Web.Serialization {
         if (writer == null) throw new ArgumentNullException("writer");
         int len = 0;
         // Count element in array
-        int length = writer.Write("");
+        int lengthPos = writer.Write("");
         foreach (object o in (IEnumerable)value) {
           len++;
           itemSerializer.SerializeToScript(writer, o);
         }
         // insert length element before all array elements
-        writer.Insert(length, len.ToString(CultureInfo.InvariantCulture));
+        writer.Insert(lengthPos, len.ToString(CultureInfo.InvariantCulture));
       }
 
       public string CreateDeserializeScript(StringBuilder script) {
@@ -1450,16 +1450,16 @@ namespace PrivoTra.Web.Serialization {
       } else {
         ser = attr as IJScriptSerializer;
         if (ser == null) {
-          bool isEnum = false;
+          bool isEnumerable = false;
           ser = TryFromType(typePI);
           if (ser == null) {
             // Enumerable types get their Reference handling inside GetEnumerableSerializer, per
             // item, so the outer reference wrapper is skipped for them.
-            isEnum = typeof(IEnumerable).IsAssignableFrom(typePI);
-            if (isEnum) ser = GetEnumerableSerializer(pi, typePI, attr.Reference);
+            isEnumerable = typeof(IEnumerable).IsAssignableFrom(typePI);
+            if (isEnumerable) ser = GetEnumerableSerializer(pi, typePI, attr.Reference);
             else ser = FromType(typePI);
           }
-          if (!isEnum && attr.Reference) ser = new ReferenceSerializer(ser);
+          if (!isEnumerable && attr.Reference) ser = new ReferenceSerializer(ser);
         }
         if (attr.InnerValues)
           ser = new PropertyInnerSerializer(ser, pi, attr.Emit);
