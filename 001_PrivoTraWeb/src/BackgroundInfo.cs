@@ -331,7 +331,7 @@ namespace PrivoTra.Web {
         // "_initAttrElem3click".
         methodName = "_initAttrElem" + (methodID ++);
         StringBuilder sb = new StringBuilder();
-        bool ev = false;
+        bool hasHandler = false;
         int i = onClientEvents.Length;
         string res;
         while (--i >= 0) {
@@ -339,7 +339,7 @@ namespace PrivoTra.Web {
           // and not to event.
           res = getEventCode(i, owner, "e");
           if (res != null) {
-            ev = true;
+            hasHandler = true;
             sb.Append("function ");
             sb.Append(methodName);
             sb.Append(onClientNames[i]);
@@ -374,7 +374,7 @@ namespace PrivoTra.Web {
           sb.Append(CssClass);
           sb.Append("';");
         }
-        if (ev) {
+        if (hasHandler) {
           sb.Append("if(b){");
           i = onClientEvents.Length;
           while (--i >= 0) {

@@ -329,8 +329,8 @@ namespace PrivoTra.Web
 			public override void Initialize(IComponent component)
 			{
 				base.Initialize(component);
-				IWebApplication ia = (IWebApplication)GetService(typeof (IWebApplication));
-				HttpHandler.AddHttpHandlerConfig(ia);
+				IWebApplication webApp = (IWebApplication)GetService(typeof (IWebApplication));
+				HttpHandler.AddHttpHandlerConfig(webApp);
 			}
 
 			// ignore actual datasource to bind on it due for databind infinite loop

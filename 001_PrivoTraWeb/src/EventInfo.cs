@@ -356,7 +356,7 @@ namespace PrivoTra.Web
 				// Single quotes are escaped because the URL is placed inside a quoted script
 				// string.
 				string url = owner.control.ResolveClientUrl(PostBackUrl).Replace("'", "\\'");
-				bool js = false;
+				bool inWith = false;
 				int i1 = url.IndexOf('{') , i2;
 				// Each {expr} in the URL becomes string concatenation evaluated inside
 				// with(control); e.g. "a{x}b" becomes "a'+x+'b".
@@ -369,13 +369,13 @@ namespace PrivoTra.Web
 					// Scanning restarts after the substituted text, so braces produced by the
 					// replacement are not rescanned.
 					i1 = str.Length;
-					js = true;
+					inWith = true;
 					i1 = url.IndexOf('{', i1);
 				}
 
-				if (js) inner += "with(" + owner.control.ObjectID + "){";
+				if (inWith) inner += "with(" + owner.control.ObjectID + "){";
 				inner = inner + "window.open('" + url + "','" + PostBackTarget + "');";
-				if (js) inner += '}';
+				if (inWith) inner += '}';
 				need = true;
 			}
 

@@ -71,16 +71,16 @@ namespace PrivoTra.Web
 		/// </summary>
 		private void renderDesign(HtmlTextWriter output)
 		{
-			MenuBoxItemCollection items2 = new MenuBoxItemCollection();
-			items2.AddRange(Items);
+			MenuBoxItemCollection designItems = new MenuBoxItemCollection();
+			designItems.AddRange(Items);
 			// Only the first level of data is shown at design time.
-			fillItems(items2, true);
+			fillItems(designItems, true);
 			output.Write(@"<table style=""cursor: default;"" border=0 cellpadding=3 cellspacing=0>");
 			// Horizontal items share one row; vertical items each render their own rows.
 			if (Horizontal)
 			{
 				output.Write("<tr>");
-				foreach (MenuBoxItem item in items2)
+				foreach (MenuBoxItem item in designItems)
 				{
 					item.RenderHDesign(this, output);
 				}
@@ -88,7 +88,7 @@ namespace PrivoTra.Web
 			}
 			else
 			{
-				foreach (MenuBoxItem item in items2)
+				foreach (MenuBoxItem item in designItems)
 				{
 					item.RenderDesign(this, output);
 				}

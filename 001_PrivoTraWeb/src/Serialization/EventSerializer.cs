@@ -42,10 +42,10 @@ namespace PrivoTra.Web.Serialization {
             return "ev+\"`\"";
         }
 
-        protected virtual void SerializeFunction1(StringBuilder script) {
+        protected virtual void BeginSerializeFunction(StringBuilder script) {
             script.Append("return \"");
         }
-        protected virtual void SerializeFunction2(StringBuilder script) {
+        protected virtual void EndSerializeFunction(StringBuilder script) {
         }
 
         protected void SerializeFunction(StringBuilder script, string suffix) {
@@ -54,13 +54,13 @@ namespace PrivoTra.Web.Serialization {
             if (suffix != null)
                 script.Append(suffix);
             script.AppendLine("_serialize=function(args,map){");
-            SerializeFunction1(script);
+            BeginSerializeFunction(script);
             // The code writes index + 1, so the loop always emits at least one letter. For
             // example, index 0 becomes "b", and index 25 (n = 26) becomes "ab".
             for (int n = index + 1; n > 0; n /= NBASE)
                 script.Append((char)('a' + n % NBASE));
             script.AppendLine("`\";");
-            SerializeFunction2(script);
+            EndSerializeFunction(script);
             script.AppendLine("}");
         }
 
@@ -199,10 +199,10 @@ namespace PrivoTra.Web.Serialization {
                 }
             }
 
-            protected override void SerializeFunction1(StringBuilder script) {
+            protected override void BeginSerializeFunction(StringBuilder script) {
                 script.Append("var s=\"");
             }
-            protected override void SerializeFunction2(StringBuilder script) {
+            protected override void EndSerializeFunction(StringBuilder script) {
                 for (int i = 0; i < args.Length; i++) {
                     string expr = args[i].Serializer.CreateSerializeScript(script, "args." + args[i].Name);
                     script.Append("s+=");
@@ -292,10 +292,10 @@ namespace PrivoTra.Web.Serialization {
                 return null;
             }
 
-            protected override void SerializeFunction1(StringBuilder script) {
+            protected override void BeginSerializeFunction(StringBuilder script) {
                 script.Append("var s=\"");
             }
-            protected override void SerializeFunction2(StringBuilder script) {
+            protected override void EndSerializeFunction(StringBuilder script) {
                 script.AppendLine("s+=args.Action+\"`\";");
                 script.AppendLine("return s;");
             }

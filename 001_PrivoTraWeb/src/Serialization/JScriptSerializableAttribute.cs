@@ -48,9 +48,9 @@ namespace PrivoTra.Web.Serialization
         }
         internal static bool Exists(MemberInfo member, bool inherit)
         {
-            object[] obj = GetCustomAttributes(member, typeof(
+            object[] attributes = GetCustomAttributes(member, typeof(
                 JScriptSerializableAttribute), inherit);
-            return obj != null && obj.Length > 0;
+            return attributes != null && attributes.Length > 0;
         }
         #region fields
         private bool innerValues, reference, isDefault, lowPriority;
