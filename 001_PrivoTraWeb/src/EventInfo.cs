@@ -384,8 +384,7 @@ namespace PrivoTra.Web
 				owner.ContextMenuID != null
 				)
 			{
-				Control c = owner.control.FindControl(owner.ContextMenuID);
-				ContextMenuBox cm = c as ContextMenuBox;
+				ContextMenuBox cm = owner.control.FindControl(owner.ContextMenuID) as ContextMenuBox;
                 if (cm != null)
                 {
                     if (WebTools.UserAgent == UserAgent.Opera)

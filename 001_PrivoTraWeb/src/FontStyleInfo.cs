@@ -139,8 +139,7 @@ namespace PrivoTra.Web {
 		/// non-empty value.
 		/// </summary>
 		public bool ShouldSerializeNames() {
-			string s = bag.GetValue(StyleType.Font, "font-family", null);
-			return !String.IsNullOrEmpty(s);
+			return !String.IsNullOrEmpty(bag.GetValue(StyleType.Font, "font-family", null));
 		}
 		#endregion
 

@@ -487,8 +487,7 @@ namespace PrivoTra.Web.Serialization {
 
       public object DeserializeFromTable(IJScriptSerializerReader reader) {
         if (reader == null) throw new ArgumentNullException("reader");
-        var str = reader.Read();
-        return Enum.ToObject(enumType, int.Parse(str, CultureInfo.InvariantCulture));
+        return Enum.ToObject(enumType, int.Parse(reader.Read(), CultureInfo.InvariantCulture));
       }
 
       public string CreateSerializeScript(StringBuilder script, string expr) {
@@ -748,8 +747,7 @@ namespace PrivoTra.Web.Serialization {
           var resStr = reader.Read();
           if (!string.IsNullOrEmpty(resStr)) {
             if (resStr == "-") return null;
-            int number = int.Parse(resStr, CultureInfo.InvariantCulture);
-            return reader.GetObject(number);
+            return reader.GetObject(int.Parse(resStr, CultureInfo.InvariantCulture));
           }
         }
 
