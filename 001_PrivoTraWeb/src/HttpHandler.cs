@@ -146,10 +146,10 @@ namespace PrivoTra.Web
 			Dictionary<string, ResData> map = new Dictionary<string, ResData>();
 			string[] commaSeparated = ass.FullName.Split(',');
 			string anPrefix = commaSeparated[0] + '.';
-			System.Web.UI.WebResourceAttribute[] array
+			System.Web.UI.WebResourceAttribute[] webResArray
 				= (System.Web.UI.WebResourceAttribute[])
 				System.Attribute.GetCustomAttributes(ass, typeof(System.Web.UI.WebResourceAttribute));
-			foreach (System.Web.UI.WebResourceAttribute attr in array)
+			foreach (System.Web.UI.WebResourceAttribute attr in webResArray)
 			{
 				string n = attr.WebResource;
 				if (n.StartsWith(anPrefix, StringComparison.Ordinal))

@@ -91,16 +91,16 @@ namespace PrivoTra.Web
 		{
 			if (string.IsNullOrEmpty(s))
 				return Empty;
-			string[] array = s.Split(' ');
-			if (array.Length != 3 && array.Length != 2)
+			string[] parts = s.Split(' ');
+			if (parts.Length != 3 && parts.Length != 2)
 				throw new ArgumentException(Properties.Resources.ExInvalidLineInfoString, "s");
 			BorderStyle style
-				= array.Length == 2 ? BorderStyle.NotSet
-				: (BorderStyle)Enum.Parse(typeof(BorderStyle), array[2], true);
+				= parts.Length == 2 ? BorderStyle.NotSet
+				: (BorderStyle)Enum.Parse(typeof(BorderStyle), parts[2], true);
 			return new LineInfo(
 				style,
-				Unit.Parse(array[0], culture),
-				System.Drawing.ColorTranslator.FromHtml(array[1]));
+				Unit.Parse(parts[0], culture),
+				System.Drawing.ColorTranslator.FromHtml(parts[1]));
 		}
 
 		/// <summary>

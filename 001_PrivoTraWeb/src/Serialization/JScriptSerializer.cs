@@ -1477,21 +1477,21 @@ namespace PrivoTra.Web.Serialization {
     }
 
     private void analyseEvent(PropertyInfo pi) {
-      EventSerializer er;
+      EventSerializer eventSerializer;
       if (typeof(MouseRegionInfo).IsAssignableFrom(pi.PropertyType))
-        er = new EventSerializer.Style(events.Count, pi);
+        eventSerializer = new EventSerializer.Style(events.Count, pi);
       else if (pi.PropertyType == typeof(ClientEventInfo))
-        er = new EventSerializer.Client(events.Count, pi);
+        eventSerializer = new EventSerializer.Client(events.Count, pi);
       else if (pi.PropertyType == typeof(EventInfo))
-        er = new EventSerializer.Server(events.Count, pi);
+        eventSerializer = new EventSerializer.Server(events.Count, pi);
       else
-        er = new EventSerializer.ServerArgs(events.Count, pi);
-      events.Add(er);
-      serializeElements.Enqueue(er);
+        eventSerializer = new EventSerializer.ServerArgs(events.Count, pi);
+      events.Add(eventSerializer);
+      serializeElements.Enqueue(eventSerializer);
       // Every event property is written to the browser, but only the one named EventRefreshing is
       // read back from posted tables.
       if (pi.Name == "EventRefreshing")
-       deserializeElements.Enqueue(er);
+       deserializeElements.Enqueue(eventSerializer);
     }
 
     private static IJScriptSerializer GetEnumerableSerializer(MemberInfo member, Type type, bool referenced) {
