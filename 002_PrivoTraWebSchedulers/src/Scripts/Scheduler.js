@@ -33,7 +33,7 @@ P.dragItemNoneMode = 0; P.dragItemOnlyMeMode = 1; P.dragItemAllItemsMode = 2; P.
 P.dragItemChildrenIncrementOrderMode = 4; P.dragItemOnlyChangeRowsMode = 5;
 P.resizeItemNoneMode = 0; P.resizeItemOnlyMeMode = 1; P.resizeItemWithNeighbourMode = 2;
 P.resizeItemIncrementOrderMode = 3; P.resizeItemMoveNeighboursMode = 4;
-P.dragItemMode = 1; P.resizeFirstItemMode = 1; P.resizeLastItemMode = 1;
+P.dragItemMode = P.dragItemOnlyMeMode; P.resizeFirstItemMode = P.resizeItemOnlyMeMode; P.resizeLastItemMode = P.resizeItemOnlyMeMode;
 
 // f0: lower time line, f1: upper; both are called as f(sch, displayColumn) with this = the scheduler.
 P.InitRuler = function (f0, f1) { this.ruler0 = f0; this.ruler1 = f1; };
@@ -127,7 +127,7 @@ P.rowAt = function (y) {
 };
 P.rowText = function (r, i) {
 	var d = r.displayTexts && r.displayTexts[i];
-	return (d ? (this.behaviorOptions & 512 ? esc(d) : d) : "") + esc(r.GetText(i));
+	return (d ? (this.behaviorOptions & SchedulerBehaviorOptions.EncodeResourceDisplayText ? esc(d) : d) : "") + esc(r.GetText(i));
 };
 
 P.draw = function () {
@@ -163,7 +163,7 @@ P.drawTimeLine = function (el, gx) {
 	}
 	l0.push(""); l1.push("");
 	var vline = this.vline = function (i) { return bold && l1[i] != null ? me.verticalLine0 : l0[i] != null ? me.verticalLine1 : me.verticalLine2; };
-	if (vo & 2) {
+	if (vo & SchedulerViewOptions.ShowCaption) {
 		e = mk(el, "left:" + gx + "px;top:0;right:0", "<table cellpadding=0 cellspacing=0 style='width:100%;border-collapse:collapse'><tr><td>" +
 			this.previousButton + "</td><td style='width:100%'>" + this.caption + "</td><td>" + this.nextButton + "</td></tr></table>");
 		this.captionStyle.apply(e, this);
@@ -172,7 +172,7 @@ P.drawTimeLine = function (el, gx) {
 	var tl = mk(el, "left:" + gx + "px;top:" + capH + "px;right:0");
 	this.timeLineStyle.apply(tl, this);
 	e = mk(tl, "position:static;white-space:nowrap", "0");
-	var lh = e.offsetHeight + 2, up = vo & 1 ? lh : 0, tlH = up + lh + 5;
+	var lh = e.offsetHeight + 2, up = vo & SchedulerViewOptions.ShowFirstTimeline ? lh : 0, tlH = up + lh + 5;
 	tl.removeChild(e);
 	tl.style.height = tlH + "px";
 	var ti = this.tlIn = mk(tl, "left:0;top:0;height:" + tlH + "px;width:" + this.gridW + "px");
@@ -197,7 +197,7 @@ P.drawTimeLine = function (el, gx) {
 	labels(l0, up, false);
 	for (v = 0; v <= n; v++) box(mk(ti, "border-left:" + vline(v)), xs[v], up + lh, 0, 5);
 	box(mk(ti, "border-bottom:" + this.horizontalHeaderLine), 0, tlH - 1, this.gridW, 0);
-	if (vo & 128 && this.nowColumn() != null) this.nowIndicatorStyle.apply(box(mk(ti, "background-color:Red"), this.X(this.nowColumn()) - 1, 0, 2, tlH), this);
+	if (vo & SchedulerViewOptions.ShowNowIndicatorInTimeline && this.nowColumn() != null) this.nowIndicatorStyle.apply(box(mk(ti, "background-color:Red"), this.X(this.nowColumn()) - 1, 0, 2, tlH), this);
 	return capH + tlH;
 };
 
@@ -213,7 +213,7 @@ P.drawResources = function (el, rw, hTop) {
 		var h = box(mk(hd, "box-sizing:border-box;white-space:nowrap;line-height:" + (rh - 2) + "px;border-top:" + me.horizontalHeaderLine +
 			";border-bottom:" + me.horizontalHeaderLine + ";border-left:" + me.verticalResourceLine + last, c.text), cx[j], hTop - rh, cx[j + 1] - cx[j], rh);
 		c.headerStyle.apply(h, me);
-		if (bo & 64) mk(h, "right:0;top:0;width:4px;height:100%;cursor:col-resize").addEventListener("mousedown", function (ev) {
+		if (bo & SchedulerBehaviorOptions.ResizeableResourceColumns) mk(h, "right:0;top:0;width:4px;height:100%;cursor:col-resize").addEventListener("mousedown", function (ev) {
 			me.dragLine(ev, px(c.width), function (w) {
 				c.width = w + "px";
 				me.draw();
@@ -221,8 +221,8 @@ P.drawResources = function (el, rw, hTop) {
 			});
 		});
 	})(cols[j], j);
-	e = mk(el, "left:" + rw + "px;top:0;width:4px;height:100%;background-color:" + this.splitterColor + (bo & 32 ? ";cursor:col-resize" : ""));
-	if (bo & 32) e.addEventListener("mousedown", function (ev) {
+	e = mk(el, "left:" + rw + "px;top:0;width:4px;height:100%;background-color:" + this.splitterColor + (bo & SchedulerBehaviorOptions.ResizeableResourcesPanel ? ";cursor:col-resize" : ""));
+	if (bo & SchedulerBehaviorOptions.ResizeableResourcesPanel) e.addEventListener("mousedown", function (ev) {
 		me.dragLine(ev, rw, function (w) {
 			me.resourcesWidth = w + "px";
 			me.draw();
@@ -250,7 +250,7 @@ P.drawResources = function (el, rw, hTop) {
 			cd.innerHTML = html + "<span>" + (me.rowText(r, c.dataIndex) || "&nbsp;") + "</span>";
 			if (img) cd.getElementsByTagName("img")[0].addEventListener("click", function () { me.toggleRow(r); });
 			cd.addEventListener("dblclick", function (ev) {
-				if (ev.target.tagName == "IMG" || !(bo & 2) || !r.allowEdit || !c.allowEdit) return;
+				if (ev.target.tagName == "IMG" || !(bo & SchedulerBehaviorOptions.EditableResourceText) || !r.allowEdit || !c.allowEdit) return;
 				var old = r.GetText(c.dataIndex);
 				me.editBox(cd, old, function (s) {
 					var a = { Row: r, Column: c, NewText: s, OldText: old, Cancel: false };
@@ -269,7 +269,7 @@ P.drawResources = function (el, rw, hTop) {
 // FirstVisibleRow / FirstVisibleCell.
 P.drawGrid = function (el, gx, hTop) {
 	var me = this, vo = this.viewOptions, n = this.numberOfCols, xs = this.xs, boxes = {}, v, e;
-	var bd = this.bodyDiv = mk(el, "left:" + gx + "px;top:" + hTop + "px;right:0;bottom:0;overflow-x:" + (vo & 32 ? "hidden" : "auto") + ";overflow-y:" + (vo & 16 ? "hidden" : "auto"));
+	var bd = this.bodyDiv = mk(el, "left:" + gx + "px;top:" + hTop + "px;right:0;bottom:0;overflow-x:" + (vo & SchedulerViewOptions.InvisibleHorizontalScrollBar ? "hidden" : "auto") + ";overflow-y:" + (vo & SchedulerViewOptions.InvisibleVerticalScrollBar ? "hidden" : "auto"));
 	this.bodyStyle.apply(bd, this);
 	var bi = this.bodyIn = mk(bd, "left:0;top:0;width:" + this.gridW + "px;height:" + this.gridH + "px");
 	this.tempRegions.forEach(function (r) {
@@ -291,7 +291,7 @@ P.drawGrid = function (el, gx, hTop) {
 	this.visRows.forEach(function (r) {
 		r.items.forEach(function (it) { boxes[it.itemID] = me.drawItem(bi, r, it); });
 	});
-	if (vo & 256 && this.nowColumn() != null) this.nowIndicatorStyle.apply(box(mk(bi, "background-color:Red"), this.X(this.nowColumn()) - 1, 0, 2, this.gridH), this);
+	if (vo & SchedulerViewOptions.ShowNowIndicatorInBody && this.nowColumn() != null) this.nowIndicatorStyle.apply(box(mk(bi, "background-color:Red"), this.X(this.nowColumn()) - 1, 0, 2, this.gridH), this);
 	if (this.linkLineMode != LinkLineMode.Invisible) this.drawLinks(bi, boxes);
 
 	bd.addEventListener("scroll", function () { me.scrolled(); });
@@ -311,7 +311,7 @@ P.scrolled = function () {
 
 // One box per run of overlapping items of the row's children (all descendants with AllLevels), or one box over all with SumItemsIntoOne.
 P.drawSum = function (bi, r) {
-	if (this.viewOptions & 64 && r.expanded && r.HasChildren()) return;
+	if (this.viewOptions & SchedulerViewOptions.HideExpandedRowSum && r.expanded && r.HasChildren()) return;
 	var me = this, spans = [], runs = [], i, s, last;
 	(function collect(rows) {
 		rows.forEach(function (c) {
@@ -338,11 +338,11 @@ P.drawItem = function (bi, r, it) {
 	var me = this, lanes = Math.max(1, it.nCount), h = r.h / lanes, y = r.top + it.nItem * h;
 	var x1 = this.X(this.CalcColumnExact(it.dateBegin)), w = Math.max(this.X(this.CalcColumnExact(it.dateEnd)) - x1, 3);
 	if (x1 + w <= 0 || x1 >= this.gridW) return null;
-	var cursor = this.viewOptions & 8 ? "pointer" : "", e = mk(bi, "box-sizing:border-box;white-space:nowrap;line-height:" + (h - 6) + "px;cursor:" + cursor);
+	var cursor = this.viewOptions & SchedulerViewOptions.HandCursorOnItem ? "pointer" : "", e = mk(bi, "box-sizing:border-box;white-space:nowrap;line-height:" + (h - 6) + "px;cursor:" + cursor);
 	if (this.itemStyle == SchedulerItemStyle.SmallBox) box(e, x1, y + h / 2 - 4, w, 8);
 	else {
 		box(e, x1, y + 2, w, h - 4);
-		e.innerHTML = (it.displayText ? (this.behaviorOptions & 256 ? esc(it.displayText) : it.displayText) + " " : "") + esc(it.text);
+		e.innerHTML = (it.displayText ? (this.behaviorOptions & SchedulerBehaviorOptions.EncodeItemDisplayText ? esc(it.displayText) : it.displayText) + " " : "") + esc(it.text);
 		[].forEach.call(e.getElementsByTagName("img"), function (m) { m.style.verticalAlign = "top"; m.style.maxHeight = "100%"; });
 	}
 	this.defaultItemStyle.apply(e, this);
@@ -356,7 +356,7 @@ P.drawItem = function (bi, r, it) {
 		e.style.cursor = it.allows & SchedulerItemAllows.ChangePeriod && r.allowDrag && (x < 5 || x > e.offsetWidth - 5) ? "col-resize" : cursor;
 	});
 	e.addEventListener("dblclick", function () {
-		if (!(me.behaviorOptions & 1) || !(it.allows & SchedulerItemAllows.TextEdit)) return;
+		if (!(me.behaviorOptions & SchedulerBehaviorOptions.EditableItemText) || !(it.allows & SchedulerItemAllows.TextEdit)) return;
 		me.editBox(e, it.text, function (s) {
 			var a = { Item: it, NewText: s, OldText: it.text, Cancel: false };
 			if (me.ItemTextEditing) me.ItemTextEditing(a);
@@ -442,15 +442,15 @@ P.itemDown = function (ev, it, e) {
 		if (mode == SchedulerItemChangeMode.Move) {
 			dc = al & A.ChangeTime && me.dragItemMode != me.dragItemOnlyChangeRowsMode ? me.snap(c - c0) : 0;
 			nf += dc; nl += dc;
-			if (!(bo & 16)) {
+			if (!(bo & SchedulerBehaviorOptions.AllowDraggingOutside)) {
 				if (nf < 0) { nl -= nf; nf = 0; }
 				if (nl > n) { nf -= nl - n; nl = n; }
 			}
 			t = al & A.ChangeResource ? me.rowAt(mv.clientY - b.top) : null;
-			if (t && t.allowDrag && (bo & 8 || t.Deep == r.Deep)) row = t;
+			if (t && t.allowDrag && (bo & SchedulerBehaviorOptions.AllowChangeLevelItem || t.Deep == r.Deep)) row = t;
 		} else {
 			c = me.snap(c);
-			if (!(bo & 16)) c = Math.min(Math.max(c, 0), n);
+			if (!(bo & SchedulerBehaviorOptions.AllowDraggingOutside)) c = Math.min(Math.max(c, 0), n);
 			if (mode == SchedulerItemChangeMode.ChangeBegin && c < lc) nf = c;
 			if (mode == SchedulerItemChangeMode.ChangeEnd && c > fc) nl = c;
 		}
@@ -466,7 +466,7 @@ P.itemDown = function (ev, it, e) {
 		if (nf == fc && nl == lc && row == r) return me.draw();
 		var a = { Mode: mode, DraggingItem: it, Item: it, OldBegin: it.dateBegin, OldEnd: it.dateEnd, OldRow: r,
 			NewBegin: nf == fc ? it.dateBegin : sec(+me.CalcDateTime(nf)), NewEnd: nl == lc ? it.dateEnd : sec(+me.CalcDateTime(nl)), NewRow: row, Cancel: false };
-		if (!(bo & 4)) row.items.forEach(function (o) {
+		if (!(bo & SchedulerBehaviorOptions.AllowOverlapItems)) row.items.forEach(function (o) {
 			if (o !== it && o.dateBegin < a.NewEnd && a.NewBegin < o.dateEnd) a.Cancel = true;
 		});
 		if (!a.Cancel && me.ItemDragging) me.ItemDragging(a);
