@@ -293,8 +293,8 @@ namespace PrivoTra.Web.Schedulers {
 				writer.Append("return ");
 				int ncols = WiderCell(sch) ? 1 : NCols;
 				string v;
-				if (sch.FreeTimeMode == FreeTimeModes.Compact) {
-					// In Compact mode, label v when (v+start) is a multiple of ncols, and always
+				if (sch.FreeTimeMode == FreeTimeMode.Visible) {
+					// In Visible mode, label v when (v+start) is a multiple of ncols, and always
 					// label column 0. For example, a 09:30 start with half-hour cells gives
 					// start=19; with ncols=4, columns 1, 5 and so on get labels.
 					v = start == 0 ? "v" : "(v+" + start + ')';
@@ -391,7 +391,7 @@ namespace PrivoTra.Web.Schedulers {
 
 			public override string GetLevel0Expr(Scheduler sch, int v) {
 				int ncols = WiderCell(sch) ? 1 : NCols;
-				if (sch.FreeTimeMode == FreeTimeModes.Compact) {
+				if (sch.FreeTimeMode == FreeTimeMode.Visible) {
 					DateTime shift = sch.FirstDateTime;
 					long start = shift.TimeOfDay.Ticks / TimeCell.Ticks;
 					if ((v + start) % ncols == 0 || v == 0) {

@@ -74,13 +74,6 @@ namespace PrivoTra.Web.Schedulers
         [JSDoc]
         Collapsed = 2
     }
-    /// <summary>
-    /// Free time modes in which display columns follow time one to one.
-    /// </summary>
-    internal static class FreeTimeModes
-    {
-        public const FreeTimeMode Compact = FreeTimeMode.Visible;
-    }
 # endregion
 # region ResourceSumMode enum
     /// <summary>
