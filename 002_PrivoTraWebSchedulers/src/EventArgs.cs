@@ -220,7 +220,7 @@ namespace PrivoTra.Web.Schedulers {
 		}
 
 		public virtual string GetLevel0Expr(Scheduler sch, int v) {
-			if (sch.isCollaped(v)) return "";
+			if (sch.isCollapsed(v)) return "";
 			DateTime dtstart = sch.CalcDateTime(v);
 			DateTime dtend = sch.CalcDateTime(v + 1).AddTicks(-1);
 			return sch.GetFormattedDateLow(dtstart, dtend);
@@ -311,7 +311,7 @@ namespace PrivoTra.Web.Schedulers {
 					int n = 0, col;
 					first = true;
 					for (col = 0; col < sch.NumberOfCols; col++) {
-						if (sch.isCollaped(col)) {
+						if (sch.isCollapsed(col)) {
 							n = 0;
 							continue;
 						}
@@ -359,7 +359,7 @@ namespace PrivoTra.Web.Schedulers {
 				DateTime prev = DateTime.MinValue;
 				for (int v = 0; v < sch.NumberOfCols; v++) {
 					DateTime dt = sch.CalcDateTime(v);
-					if (sch.isCollaped(v)) {
+					if (sch.isCollapsed(v)) {
 						// A collapsed column in the middle gets an empty-label case only when the
 						// next column falls on a different date. The first and last columns always
 						// get one.
@@ -399,14 +399,14 @@ namespace PrivoTra.Web.Schedulers {
 					}
 				}
 				else {
-					if (sch.isCollaped(v)) {
+					if (sch.isCollapsed(v)) {
 						return "";
 					}
 					int bo = v;
 					while (bo > 0) {
 						// Walks back to the start of the continuous run that holds v, so labels
 						// are counted from that run start. This matches the JavaScript grouping.
-						if (sch.MapCol(bo - 1) + 1 != sch.MapCol(bo) || sch.isCollaped(bo - 1)) {
+						if (sch.MapCol(bo - 1) + 1 != sch.MapCol(bo) || sch.isCollapsed(bo - 1)) {
 							break;
 						}
 						bo--;
@@ -420,7 +420,7 @@ namespace PrivoTra.Web.Schedulers {
 
 			public override string GetLevel1Expr(Scheduler sch, int v) {
 				string res = null;
-				if (sch.isCollaped(v)) {
+				if (sch.isCollapsed(v)) {
 					res = "";
 				}
 				else {
@@ -430,7 +430,7 @@ namespace PrivoTra.Web.Schedulers {
 					// the date label. If a collapsed column is passed on the way, the result is ""
 					// and no label is drawn.
 					while (--v >= 0) {
-						if (sch.isCollaped(v)) {
+						if (sch.isCollapsed(v)) {
 							res = "";
 							continue;
 						}
@@ -549,7 +549,7 @@ namespace PrivoTra.Web.Schedulers {
 				if (!string.IsNullOrEmpty(sch.DateLowLabelFormat)) {
 					return base.GetLevel0Expr(sch, v);
 				}
-				if (sch.isCollaped(v)) return "";
+				if (sch.isCollapsed(v)) return "";
 				DateTime dt = sch.CalcDateTime(v);
 
 				bool draw0 = true;

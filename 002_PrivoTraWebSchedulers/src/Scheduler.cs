@@ -1759,7 +1759,7 @@ namespace PrivoTra.Web.Schedulers
 			// Collapsed free-time columns get the narrow width, so the grid matches the client
 			// layout.
 			for( int v = 0; v < demoNcols; v++)
-				output.Write( "<col width=" + (isCollaped(v) ? CollapsedCellWidth : CellWidth) + "/>");
+				output.Write( "<col width=" + (isCollapsed(v) ? CollapsedCellWidth : CellWidth) + "/>");
 			int col = demoNcols + 1;
 			// A hidden row fixes each column's width and left border, including the extra closing
 			// column.
@@ -1779,7 +1779,7 @@ namespace PrivoTra.Web.Schedulers
 					// the widths aligned.
 					vml = new LineInfo( BorderStyle.Solid, vml.Width, Color.White);
 				}
-				output.Write( "<td style='border-left: " + vml +  "'><div style='overflow: hidden; height: 1px; width: " + (isCollaped(i) ? CollapsedCellWidth : CellWidth) + "'></div></td>");
+				output.Write( "<td style='border-left: " + vml +  "'><div style='overflow: hidden; height: 1px; width: " + (isCollapsed(i) ? CollapsedCellWidth : CellWidth) + "'></div></td>");
 			}
 			output.Write( "</tr>");
 			if( (ViewOptions & SchedulerViewOptions.ShowFirstTimeline) != 0)
@@ -1887,7 +1887,7 @@ namespace PrivoTra.Web.Schedulers
 					else
 						output.Write( VerticalLine2);
 					output.Write(";'><div style='width: ");
-					if( isCollaped(i))
+					if( isCollapsed(i))
 						output.Write( CollapsedCellWidth);
 					else
 						output.Write( CellWidth);
@@ -1945,7 +1945,7 @@ namespace PrivoTra.Web.Schedulers
 					row.HeaderStyle.AddAttributesToRender( output, this);
 				output.RenderBeginTag( HtmlTextWriterTag.Tr);
 				for( int i = 0; i < Columns.Count; i++)
-					rendarColumn( output, row, i, Columns[i]);
+					renderColumn( output, row, i, Columns[i]);
 				output.RenderEndTag();
 			}
 			// A trailing blank row gives the list the same height as the body, with its extra
@@ -1962,7 +1962,7 @@ namespace PrivoTra.Web.Schedulers
 			output.Write( "</tr>");
 			output.Write("</table></div>");
 		}
-		void rendarColumn( HtmlTextWriter output, ResourceRow row, int i, ResourceColumn column)
+		void renderColumn( HtmlTextWriter output, ResourceRow row, int i, ResourceColumn column)
 		{
 			if( column.rowsStyle != null)
 				column.RowsStyle.AddAttributesToRender( output, this);
@@ -2072,7 +2072,7 @@ namespace PrivoTra.Web.Schedulers
 			CalcMaps();
 			for( int i = 0; i < NumberOfCols; i++)
 			{
-				Color c = isCollaped(i) ? Color.Transparent : getColColor( MapCol( i));
+				Color c = isCollapsed(i) ? Color.Transparent : getColColor( MapCol( i));
 				if( !c.IsEmpty)
 				{
 					// The run continues only while the colour matches the previous column. An
@@ -2552,7 +2552,7 @@ namespace PrivoTra.Web.Schedulers
 			sb.Append( ";");
 			return sb.ToString();
 		}
-		internal bool isCollaped( int column)
+		internal bool isCollapsed( int column)
 		{
 			CalcMaps();
 			return colsCollapsed != null && column < colsCollapsed.Count && colsCollapsed[column];
