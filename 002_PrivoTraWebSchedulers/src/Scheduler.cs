@@ -76,20 +76,20 @@ namespace PrivoTra.Web.Schedulers
 
 				// Both code members are emitted as script functions with a single argument named
 				// c.
-				JScriptCodeSerializableAttribute getSd = new JScriptCodeSerializableAttribute(JScriptSerializeOptions.Serializable);
-				getSd.Arguments = "c";
+				JScriptCodeSerializableAttribute codeAttribute = new JScriptCodeSerializableAttribute(JScriptSerializeOptions.Serializable);
+				codeAttribute.Arguments = "c";
 
 				// MapCol ships the visible-to-real column map as script. See CalcMapJS for the
 				// shape of the generated code.
 				serializer.Add( "MapCol",
-					getSd,
+					codeAttribute,
 					delegate(Scheduler instance)
 					{
 						return instance.CalcMapJS();
 					}
 				);
 				serializer.Add( "CalcDT",
-					getSd,
+					codeAttribute,
 					delegate(Scheduler instance)
 					{
 						return instance.resolution.CalcDateTimeJS(instance);
@@ -1629,10 +1629,10 @@ namespace PrivoTra.Web.Schedulers
 			}
 			return result;
 		}
-		static ResourceRow DemoRow( string datas, string info, params ResourceRow[] newRows)
+		static ResourceRow DemoRow( string name, string info, params ResourceRow[] newRows)
 		{
 			ResourceRow row = new ResourceRow();
-			row.Texts = new string[] { datas,
+			row.Texts = new string[] { name,
 				"Column 1-" + info,
 				"Column 2-" + info,
 				"Column 3-" + info,
@@ -1667,7 +1667,7 @@ namespace PrivoTra.Web.Schedulers
 		{
 			// The caption row exists only with ShowCaption. It makes the header cells span an
 			// extra row.
-			bool servMode = (viewOptions & SchedulerViewOptions.ShowCaption) != 0;
+			bool showCaption = (viewOptions & SchedulerViewOptions.ShowCaption) != 0;
 			InitRender();
 			InitDemoRender();
 
@@ -1676,7 +1676,7 @@ namespace PrivoTra.Web.Schedulers
 			output.Write("<tr>");
 			if( resourceHeaderStyle != null)
 				ResourceHeaderStyle.AddAttributesToRender( output, this);
-			if( servMode)
+			if( showCaption)
 				output.AddAttribute( HtmlTextWriterAttribute.Rowspan, "2");
 			output.AddAttribute( HtmlTextWriterAttribute.Valign, "bottom");
 			output.RenderBeginTag( HtmlTextWriterTag.Td);
@@ -1687,12 +1687,12 @@ namespace PrivoTra.Web.Schedulers
 			}
 			output.RenderEndTag();
 
-			output.AddAttribute( HtmlTextWriterAttribute.Rowspan, servMode ? "3" : "2");
+			output.AddAttribute( HtmlTextWriterAttribute.Rowspan, showCaption ? "3" : "2");
 			output.AddAttribute( HtmlTextWriterAttribute.Bgcolor, ColorTranslator.ToHtml( SplitterColor));
 			output.RenderBeginTag( HtmlTextWriterTag.Td);
 			output.RenderEndTag();
 
-			if( servMode)
+			if( showCaption)
 			{
 				output.Write( "<td>");
 				output.AddAttribute( HtmlTextWriterAttribute.Border, "0");
@@ -2066,7 +2066,7 @@ namespace PrivoTra.Web.Schedulers
 		/// </summary>
 		void BuildRegions()
 		{
-			Dictionary<Color, Queue<FromToColumn>> d = new Dictionary<Color, Queue<FromToColumn>>();
+			Dictionary<Color, Queue<FromToColumn>> runsByColor = new Dictionary<Color, Queue<FromToColumn>>();
 			Color oldColor = Color.Empty;
 			FromToColumn ftc = null;
 			CalcMaps();
@@ -2082,23 +2082,23 @@ namespace PrivoTra.Web.Schedulers
 					else
 					{
 						Queue<FromToColumn> q;
-						if( !d.TryGetValue( c, out q))
-							d[c] = q = new Queue<FromToColumn>(); 
+						if( !runsByColor.TryGetValue( c, out q))
+							runsByColor[c] = q = new Queue<FromToColumn>(); 
 						ftc = new FromToColumn( i);
 						q.Enqueue( ftc);
 					}
 				}
 				oldColor = c;
 			}
-			foreach( KeyValuePair<Color, Queue<FromToColumn>> v in d)
+			foreach( KeyValuePair<Color, Queue<FromToColumn>> pair in runsByColor)
 			{
-				bool isCo = v.Key == Color.Transparent;
-				Color c = isCo ? FreeTimeColor : v.Key;
-				foreach( FromToColumn i in v.Value)
+				bool collapsed = pair.Key == Color.Transparent;
+				Color c = collapsed ? FreeTimeColor : pair.Key;
+				foreach( FromToColumn run in pair.Value)
 				{
 					// To is inclusive, so the region's end is To + 1.
-					SchedulerRegion r = new SchedulerRegion( i.From, i.To + 1, c);
-					r.Collapsed = isCo;
+					SchedulerRegion r = new SchedulerRegion( run.From, run.To + 1, c);
+					r.Collapsed = collapsed;
 					Regions.Add( r);
 				}
 			}
@@ -2141,8 +2141,8 @@ namespace PrivoTra.Web.Schedulers
 		}
 		void InitRows()
 		{
-			foreach( ResourceRow v in Rows)
-				v.InitRender();
+			foreach( ResourceRow row in Rows)
+				row.InitRender();
 		}
 		protected override void RenderInitClientObject( StringBuilder script)
 		{
@@ -2151,10 +2151,10 @@ namespace PrivoTra.Web.Schedulers
 			// At least one resource column is required.
 			if( Columns.Count == 0)
 				throw new InvalidOperationException( Resources.ExNoColumns);
-			StringBuilder säh = new StringBuilder();
-			StringBuilder säv = new StringBuilder();
-			resolution.GetLevel0ExprJS( this, säh);
-			resolution.GetLevel1ExprJS( this, säv);
+			StringBuilder level0Script = new StringBuilder();
+			StringBuilder level1Script = new StringBuilder();
+			resolution.GetLevel0ExprJS( this, level0Script);
+			resolution.GetLevel1ExprJS( this, level1Script);
 			// Only non-default drag and resize modes are emitted; the client defaults to OnlyMe.
 			if( DragItemMode != SchedulerItemDragMode.OnlyMe)
 				script.AppendFormat( "dragItemMode=dragItem{0}Mode;", DragItemMode);
@@ -2162,7 +2162,7 @@ namespace PrivoTra.Web.Schedulers
 				script.AppendFormat( "resizeFirstItemMode=resizeItem{0}Mode;", ResizeBeginItemMode);
 			if( ResizeEndItemMode != SchedulerItemResizeMode.OnlyMe)
 				script.AppendFormat( "resizeLastItemMode=resizeItem{0}Mode;", ResizeEndItemMode);
-			script.AppendFormat( @"InitRuler(function(sch,v){{{0}}},function(sch,v){{{1}}});", säh, säv);
+			script.AppendFormat( @"InitRuler(function(sch,v){{{0}}},function(sch,v){{{1}}});", level0Script, level1Script);
 			script.AppendLine();
 			// Arrow images are tinted with the link line colour, passed as an ARGB integer.
 			if( areArrows)
@@ -2216,10 +2216,10 @@ namespace PrivoTra.Web.Schedulers
 				int i = 12 * dt2.Year + dt2.Month - (12 * dt1.Year + dt1.Month);
 				// Setting LastDateTime switches to end-date mode. In column-count mode, the new
 				// count is computed and set back, which restores that mode.
-				bool bak = useLastDateTime;
+				bool wasEndDateMode = useLastDateTime;
 				FirstDateTime = dt1.AddMonths( -i);
 				LastDateTime = dt1;
-				if( !bak)
+				if( !wasEndDateMode)
 				{
 					CalcMaps();
 					NumberOfCols = nCols;
@@ -2248,9 +2248,9 @@ namespace PrivoTra.Web.Schedulers
 			if( dt1.Day == 1 && dt2.Day == 1 && (dt1.Year != dt2.Year || dt1.Month != dt2.Month))
 			{
 				int i = 12 * dt2.Year + dt2.Month - (12 * dt1.Year + dt1.Month);
-				bool bak = useLastDateTime;
+				bool wasEndDateMode = useLastDateTime;
 				LastDateTime = dt2.AddMonths( i);
-				if( !bak)
+				if( !wasEndDateMode)
 				{
 					CalcMaps();
 					NumberOfCols = nCols;
@@ -2274,9 +2274,9 @@ namespace PrivoTra.Web.Schedulers
 		{
 			DateTime dt1 = FirstDateTime;
 			DateTime dt2 = dt1.Date.AddDays(1d);
-			int p = 0;
+			int periodEnd = 0;
 			int n = 0;
-			bool isC = false;
+			bool prevFree = false;
 			while( n < nCols)
 			{
 				DateTime dt;
@@ -2291,12 +2291,12 @@ namespace PrivoTra.Web.Schedulers
 						dt = dt2.AddDays( -1);
 				}
 				int col = calcCol(dt);
-				if( col < p)
+				if( col < periodEnd)
 				{
 					GetDayInfoEventArgs args = new GetDayInfoEventArgs( this, dt, (holidays != null));
 					OnGetDayInfo( args);
 					int bgn = col;
-					int end = p;
+					int end = periodEnd;
 					if( args.FreeDay)
 						end = col;
 					else
@@ -2305,7 +2305,7 @@ namespace PrivoTra.Web.Schedulers
 						bgn = calcCol( dt + args.WorkHourBegin);
 						end = calcCol( dt + args.WorkHourEnd);
 					}
-					for( int i = p; --i >= col;)
+					for( int i = periodEnd; --i >= col;)
 					{
 						// Columns outside the working span are free. On a free day, end equals
 						// col, so the whole period is free.
@@ -2319,7 +2319,7 @@ namespace PrivoTra.Web.Schedulers
 						case FreeTimeMode.Collapsed:
 							// In collapsed mode, a run of free columns counts once, because only a
 							// free cell after a working cell is counted.
-							isToBeCounted = !isFreeTime || !isC;
+							isToBeCounted = !isFreeTime || !prevFree;
 							break;
 						}
 						if( isToBeCounted)
@@ -2327,11 +2327,11 @@ namespace PrivoTra.Web.Schedulers
 							if( ++n >= nCols)
 								return resolution.CalcDateTime( this, FirstDateTime, i);
 						}
-						isC = isFreeTime;
+						prevFree = isFreeTime;
 					}
 				}
 				dt2 = dt;
-				p = col;
+				periodEnd = col;
 			}
 			return dt2;
 		}
@@ -2372,7 +2372,7 @@ namespace PrivoTra.Web.Schedulers
 			DateTime dtLimit = dt1.AddYears( 100);
 			int last = 0;
 			int n = 0;
-			bool isC = false;
+			bool prevFree = false;
 			while( true)
 			{
 				if( useLastDateTime ? dt1 >= lastDateTime : n >= nCols)
@@ -2416,7 +2416,7 @@ namespace PrivoTra.Web.Schedulers
 						isToBeCounted = !isFreeTime;
 						break;
 					case FreeTimeMode.Collapsed:
-						isToBeCounted = !isFreeTime || !isC;
+						isToBeCounted = !isFreeTime || !prevFree;
 						if( isToBeCounted)
 							colsCollapsed.Add( isFreeTime);
 						break;
@@ -2437,7 +2437,7 @@ namespace PrivoTra.Web.Schedulers
 						if( n >= nCols)
 							break;
 					}
-					isC = isFreeTime;
+					prevFree = isFreeTime;
 				}
 				if( holidays != null)
 					holidays.Add( args.FreeDay);
@@ -2453,14 +2453,14 @@ namespace PrivoTra.Web.Schedulers
 		}
 		void calcRegionsFree()
 		{
-			foreach( SchedulerRegion v in Regions)
+			foreach( SchedulerRegion region in Regions)
 			{
 				// Only collapsed regions that cover all rows mark columns as free. A start before
 				// the first column is clamped to 0.
-				if( v.FirstRowID == null && v.LastRowID == null && v.Collapsed)
+				if( region.FirstRowID == null && region.LastRowID == null && region.Collapsed)
 				{
-					int i = calcCol(v.DateBegin);
-					int j = calcCol(v.DateEnd);
+					int i = calcCol(region.DateBegin);
+					int j = calcCol(region.DateEnd);
 					if( i < 0)
 						i = 0;
 					for( int k = i; k < j; k++)
@@ -2563,8 +2563,8 @@ namespace PrivoTra.Web.Schedulers
 			if( holidays == null)
 				return false;
 			// Indexes by whole days since the first date.
-			int v = (int)(dt.Date - FirstDateTime.Date).TotalDays;
-			return v < holidays.Count && holidays[v];
+			int day = (int)(dt.Date - FirstDateTime.Date).TotalDays;
+			return day < holidays.Count && holidays[day];
 		}
 		#endregion
 
