@@ -277,11 +277,11 @@ namespace PrivoTra.Web.Schedulers {
 
 		public class Hourly : ResolutionBase {
 
-			private readonly int NCols;
+			private readonly int LabelStep;
 
-			public Hourly(TimeResolutions resolution, TimeSpan timeCell, int nCols)
+			public Hourly(TimeResolutions resolution, TimeSpan timeCell, int labelStep)
 				: base(resolution, timeCell) {
-				this.NCols = nCols;
+				this.LabelStep = labelStep;
 			}
 
 			public override void GetLevel0ExprJS(Scheduler sch, StringBuilder writer) {
@@ -291,18 +291,18 @@ namespace PrivoTra.Web.Schedulers {
 				long start = shift.TimeOfDay.Ticks / TimeCell.Ticks;
 				long unit = TimeSpan.TicksPerHour / TimeCell.Ticks;
 				writer.Append("return ");
-				int ncols = WiderCell(sch) ? 1 : NCols;
+				int step = WiderCell(sch) ? 1 : LabelStep;
 				string v;
 				if (sch.FreeTimeMode == FreeTimeMode.Visible) {
-					// In Visible mode, label v when (v+start) is a multiple of ncols, and always
+					// In Visible mode, label v when (v+start) is a multiple of step, and always
 					// label column 0. For example, a 09:30 start with half-hour cells gives
-					// start=19; with ncols=4, columns 1, 5 and so on get labels.
+					// start=19; with step=4, columns 1, 5 and so on get labels.
 					v = start == 0 ? "v" : "(v+" + start + ')';
-					if (ncols <= 1) {
+					if (step <= 1) {
 						writer.Append("true");
 					} else {
 						writer.Append(v);
-						writer.Append("%" + ncols);
+						writer.Append("%" + step);
 						writer.Append("==0||v==0");
 					}
 				} else {
@@ -317,11 +317,11 @@ namespace PrivoTra.Web.Schedulers {
 						}
 						// The count restarts after a collapsed column or after a gap in the mapped
 						// columns, so each continuous run starts with a label and then labels
-						// every ncols-th column.
+						// every step-th column.
 						if (col > 0 && sch.MapCol(col - 1) + 1 != sch.MapCol(col)) {
 							n = 0;
 						}
-						if (n ++ % ncols != 0) {
+						if (n ++ % step != 0) {
 							continue;
 						}
 						if (first) {
@@ -390,11 +390,11 @@ namespace PrivoTra.Web.Schedulers {
 			}
 
 			public override string GetLevel0Expr(Scheduler sch, int v) {
-				int ncols = WiderCell(sch) ? 1 : NCols;
+				int step = WiderCell(sch) ? 1 : LabelStep;
 				if (sch.FreeTimeMode == FreeTimeMode.Visible) {
 					DateTime shift = sch.FirstDateTime;
 					long start = shift.TimeOfDay.Ticks / TimeCell.Ticks;
-					if ((v + start) % ncols == 0 || v == 0) {
+					if ((v + start) % step == 0 || v == 0) {
 						return WebTools.GetHourName(TimeSpan.FromTicks(sch.MapCol(v + (int)start) * TimeCell.Ticks), sch.getAmPmModeLocal());
 					}
 				}
@@ -402,16 +402,16 @@ namespace PrivoTra.Web.Schedulers {
 					if (sch.isCollapsed(v)) {
 						return "";
 					}
-					int bo = v;
-					while (bo > 0) {
+					int runStart = v;
+					while (runStart > 0) {
 						// Walks back to the start of the continuous run that holds v, so labels
 						// are counted from that run start. This matches the JavaScript grouping.
-						if (sch.MapCol(bo - 1) + 1 != sch.MapCol(bo) || sch.isCollapsed(bo - 1)) {
+						if (sch.MapCol(runStart - 1) + 1 != sch.MapCol(runStart) || sch.isCollapsed(runStart - 1)) {
 							break;
 						}
-						bo--;
+						runStart--;
 					}
-					if ((v - bo) % ncols == 0) {
+					if ((v - runStart) % step == 0) {
 						return WebTools.GetHourName(sch.CalcDateTime(v).TimeOfDay, sch.getAmPmModeLocal());
 					}
 				}
@@ -728,16 +728,16 @@ namespace PrivoTra.Web.Schedulers {
 				// difference of 2 columns.
 				int col = 12 / mths * value.Year + (value.Month - 1) / mths;
 				col -= 12 / mths * start.Year + (start.Month - 1) / mths;
-				// dt2 is the first day of the period that holds value. Only a time inside the
+				// periodStart is the first day of the period that holds value. Only a time inside the
 				// period adds a fraction of that period's real length, so months of 28 to 31 days
 				// still fill exactly one column each.
-				DateTime dt2 = new DateTime(value.Year, (value.Month - 1) / mths * mths + 1, 1);
-				if (dt2 == value) {
+				DateTime periodStart = new DateTime(value.Year, (value.Month - 1) / mths * mths + 1, 1);
+				if (periodStart == value) {
 					return col;
 				}
-				TimeSpan rs = value - dt2;
-				TimeSpan fs = dt2.AddMonths(mths) - dt2;
-				return col + (decimal)rs.Ticks / fs.Ticks;
+				TimeSpan intoPeriod = value - periodStart;
+				TimeSpan periodLength = periodStart.AddMonths(mths) - periodStart;
+				return col + (decimal)intoPeriod.Ticks / periodLength.Ticks;
 			}
 
 			public override DateTime CalcDateTime(Scheduler sch, DateTime start, decimal column) {
@@ -841,13 +841,13 @@ namespace PrivoTra.Web.Schedulers {
 
 			public override decimal CalcColumn(Scheduler sch, DateTime start, DateTime value) {
 				int col = value.Year - start.Year;
-				DateTime dt2 = new DateTime(value.Year, 1, 1);
-				if (dt2 == value) {
+				DateTime yearStart = new DateTime(value.Year, 1, 1);
+				if (yearStart == value) {
 					return col;
 				}
-				TimeSpan rs = value - dt2;
-				TimeSpan fs = dt2.AddYears(1) - dt2;
-				return col + (decimal)rs.Ticks / fs.Ticks;
+				TimeSpan intoYear = value - yearStart;
+				TimeSpan yearLength = yearStart.AddYears(1) - yearStart;
+				return col + (decimal)intoYear.Ticks / yearLength.Ticks;
 			}
 
 			public override DateTime CalcDateTime(Scheduler sch, DateTime start, decimal column) {
