@@ -335,8 +335,8 @@ namespace PrivoTra.Web.Schedulers {
       deep = collection.parent == null ? 0 : collection.parent.deep + 1;
       if (childRows != null) {
         childRows.scheduler = collection.scheduler;
-        foreach (ResourceRow ci in childRows)
-          ci.attach();
+        foreach (ResourceRow child in childRows)
+          child.attach();
       }
       collection.scheduler.Items.Resync();
     }
@@ -348,8 +348,8 @@ namespace PrivoTra.Web.Schedulers {
       collection.scheduler.Items.Resync();
       deep = 0;
       if (childRows != null) {
-        foreach (ResourceRow ci in childRows)
-          ci.detach();
+        foreach (ResourceRow child in childRows)
+          child.detach();
         childRows.scheduler = null;
       }
     }

@@ -44,7 +44,7 @@ namespace PrivoTra.Web.Schedulers {
 			foreach( SchedulerItem item in this ) if( !object.ReferenceEquals( item, excludeItem ) && item.DateEnd > start && item.DateBegin < end ) yield return item;
 			if( !withChildren ) yield break;
 
-			foreach( ResourceRow item1 in row.ChildRows.AllWithChildren ) foreach( SchedulerItem item2 in item1.Items ) if( !object.ReferenceEquals( item2, excludeItem ) && item2.DateEnd > start && item2.DateBegin < end ) yield return item2;
+			foreach( ResourceRow childRow in row.ChildRows.AllWithChildren ) foreach( SchedulerItem childItem in childRow.Items ) if( !object.ReferenceEquals( childItem, excludeItem ) && childItem.DateEnd > start && childItem.DateBegin < end ) yield return childItem;
 		}
 
 		[DebuggerStepThrough]

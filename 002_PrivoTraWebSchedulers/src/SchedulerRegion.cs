@@ -98,7 +98,7 @@ namespace PrivoTra.Web.Schedulers
                 });
             }
         }
-        const string rangeTemplate0 = "...";
+        const string rangeSeparator = "...";
         /// <summary>
         /// Returns a string representation of the rectangle
         /// </summary>
@@ -121,7 +121,7 @@ namespace PrivoTra.Web.Schedulers
                 if (DateBegin != DateTime.MinValue) {
                     result = DateBegin.ToString(format, formatProvider);
                 }
-                result += rangeTemplate0;
+                result += rangeSeparator;
                 if (DateEnd != DateTime.MinValue) {
                     result += DateEnd.ToString(format, formatProvider);
                 }
@@ -131,7 +131,7 @@ namespace PrivoTra.Web.Schedulers
                 if (FirstRow != null) {
                     result += FirstRow.ResourceID;
                 }
-                result += rangeTemplate0;
+                result += rangeSeparator;
                 if (LastRow != null) {
                     result += LastRow.ResourceID;
                 }

@@ -18,8 +18,8 @@ namespace PrivoTra.Web.Schedulers.Design {
 
     public override void Initialize(IComponent component) {
       base.Initialize(component);
-      var wa = (IWebApplication)GetService(typeof(IWebApplication));
-      HttpHandler.AddHttpHandlerConfig(wa);
+      var webApplication = (IWebApplication)GetService(typeof(IWebApplication));
+      HttpHandler.AddHttpHandlerConfig(webApplication);
     }
 
     public override DesignerActionListCollection ActionLists {
