@@ -250,10 +250,9 @@ namespace PrivoTra.Web.Schedulers {
 		}
 
 		protected static bool WiderCell(Scheduler sch) {
-			Unit width = sch.CellWidth;
 			// This is only true for pixel widths of 20 or more. With a wider cell, the Hourly and
 			// Daily labels can be drawn on every column instead of being thinned out.
-			return width.Type == UnitType.Pixel && sch.CellWidth.Value >= 20;
+			return sch.CellWidth.Type == UnitType.Pixel && sch.CellWidth.Value >= 20;
 		}
 
 		public static ResolutionBase Create(TimeResolutions res) {
@@ -285,10 +284,9 @@ namespace PrivoTra.Web.Schedulers {
 			}
 
 			public override void GetLevel0ExprJS(Scheduler sch, StringBuilder writer) {
-				DateTime shift = sch.FirstDateTime;
 				// start is the number of whole cells from midnight to FirstDateTime. unit is the
 				// number of cells per hour, for example 4 for 15 minutes.
-				long start = shift.TimeOfDay.Ticks / TimeCell.Ticks;
+				long start = sch.FirstDateTime.TimeOfDay.Ticks / TimeCell.Ticks;
 				long unit = TimeSpan.TicksPerHour / TimeCell.Ticks;
 				writer.Append("return ");
 				int step = WiderCell(sch) ? 1 : LabelStep;
@@ -309,7 +307,6 @@ namespace PrivoTra.Web.Schedulers {
 					bool first = true;
 					writer.Append("go.FindArr([");
 					int n = 0, col;
-					first = true;
 					for (col = 0; col < sch.NumberOfCols; col++) {
 						if (sch.isCollapsed(col)) {
 							n = 0;
@@ -392,8 +389,7 @@ namespace PrivoTra.Web.Schedulers {
 			public override string GetLevel0Expr(Scheduler sch, int v) {
 				int step = WiderCell(sch) ? 1 : LabelStep;
 				if (sch.FreeTimeMode == FreeTimeMode.Visible) {
-					DateTime shift = sch.FirstDateTime;
-					long start = shift.TimeOfDay.Ticks / TimeCell.Ticks;
+					long start = sch.FirstDateTime.TimeOfDay.Ticks / TimeCell.Ticks;
 					if ((v + start) % step == 0 || v == 0) {
 						return WebTools.GetHourName(TimeSpan.FromTicks(sch.MapCol(v + (int)start) * TimeCell.Ticks), sch.getAmPmModeLocal());
 					}
@@ -608,8 +604,7 @@ namespace PrivoTra.Web.Schedulers {
 				if (string.IsNullOrEmpty(sch.DateLowLabelFormat)) {
 					writer.Append("var dt=sch.CalcDateTime(v);");
 					writer.Append("return ");
-					System.Drawing.Color color = sch.WorkDateColor;
-					if (!color.IsEmpty) {
+					if (!sch.WorkDateColor.IsEmpty) {
 						writer.Append("'<font color=");
 						writer.Append(System.Drawing.ColorTranslator.ToHtml(sch.WorkDateColor));
 						writer.Append(">'+");

@@ -2191,8 +2191,7 @@ namespace PrivoTra.Web.Schedulers
 
 		internal decimal CalcColumnExact( DateTime dt, bool rightAlign)
 		{
-			decimal result = resolution.CalcColumn( this, FirstDateTime, dt);
-			return UnMapCol( result, rightAlign);
+			return UnMapCol( resolution.CalcColumn( this, FirstDateTime, dt), rightAlign);
 		}
 		[JSDoc]
 		public DateTime CalcDateTime( decimal column)
