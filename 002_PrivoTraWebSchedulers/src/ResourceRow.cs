@@ -41,24 +41,24 @@ namespace PrivoTra.Web.Schedulers {
       get { return collection == null ? null : collection.parent; }
     }
 
-    string[] displayTexts = default(string[]);
+    string[] displayTexts;
     Unit height = Unit.Empty;
     string sumText = "";
-    string sumTooltip = default(string);
+    string sumTooltip;
     ResourceRowSumMode sumMode = ResourceRowSumMode.None;
     bool visible = true;
     bool expanded = true;
     bool allowDrag = true;
     bool sumItemsIntoOne = false;
     bool allowEdit = true;
-    object tag = default(object);
-    internal RegionInfo headerStyle = default(RegionInfo);
-    internal RegionInfo bodyStyle = default(RegionInfo);
-    RegionInfo sumStyle = default(RegionInfo);
-    string[] texts = default(string[]);
+    object tag;
+    internal RegionInfo headerStyle;
+    internal RegionInfo bodyStyle;
+    RegionInfo sumStyle;
+    string[] texts;
     string resourceID = "";
-    internal SchedulerItemCollection items = default(SchedulerItemCollection);
-    ResourceRowCollection childRows = default(ResourceRowCollection);
+    internal SchedulerItemCollection items;
+    ResourceRowCollection childRows;
     int hItems;
     int deep;
 
