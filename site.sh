@@ -8,7 +8,7 @@ set -e
 
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 RUN="$ROOT/.run"
-SITE="$ROOT/003_WebSchedulerDemo/src"
+SITE="$ROOT/WebSchedulerDemo/src"
 PGDATA="$RUN/pg"
 # PostgreSQL runs as user postgres, who must reach its data folder: a checkout that user can't
 # reach (under /root, say) keeps the cluster in /var/tmp instead.

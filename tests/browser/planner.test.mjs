@@ -6,7 +6,7 @@ import assert from 'node:assert/strict';
 import { copyFileSync, readFileSync } from 'node:fs';
 import { base, launch, psql } from './common.mjs';
 
-const appData = new URL('../../003_WebSchedulerDemo/src/App_Data/', import.meta.url);
+const appData = new URL('../../WebSchedulerDemo/src/App_Data/', import.meta.url);
 const xmlFile = new URL('ProjectsPlanner.xml', appData);
 const paths = { db: '/db/Default.aspx', xml: '/xml/default.aspx' };
 const kinds = ['db', 'xml'];
