@@ -136,7 +136,7 @@ namespace PrivoTra.Tests
         }
 
         // The state the browser posts: every token ends with a backtick; "" before an object's
-        // fields is a new object, a number refers to an object posted before (contract §3.5).
+        // fields is a new object, a number refers to an object posted before.
         const string Null = "!(NU#LL$%";
         static string T(params object[] tokens) { return string.Concat(tokens.Select(t => t + "`")); }
         static long Sec(DateTime d) { return (long)(d - new DateTime(1970, 1, 1)).TotalSeconds; }

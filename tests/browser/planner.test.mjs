@@ -1,4 +1,4 @@
-// Browser tests of the planner jobs on both pages (the site must already run: bash site.sh start).
+// Browser tests of what a user does on both planner pages (the site must already run: bash site.sh start).
 // Each action is done with the mouse as a user does it; the test then checks what the server
 // stored (database row or XML file) and what the page shows after the callback.
 import { test, before, after } from 'node:test';
@@ -103,7 +103,7 @@ const sch = () => page.locator('#Sch');
 // Click options for a page point on the scheduler.
 const at = async pt => { const b = await sch().boundingBox(); return { position: { x: pt.x - b.x, y: pt.y - b.y } }; };
 
-test('job 1: each planner page draws the stored tree, items, sum bars, time lines and paging buttons', async () => {
+test('each planner page draws the stored tree, items, sum bars, time lines and paging buttons', async () => {
     for (const kind of kinds) {
         await open(kind);
         const { projects, items } = store(kind), byId = Object.fromEntries(projects.map(p => [p.id, p]));
@@ -132,7 +132,7 @@ test('job 1: each planner page draws the stored tree, items, sum bars, time line
     }
 });
 
-test('job 2: expanding or collapsing a project shows or hides its sub-projects and stores the state', async () => {
+test('expanding or collapsing a project shows or hides its sub-projects and stores the state', async () => {
     for (const kind of kinds) {
         await open(kind);
         const before = project(kind, 7);
@@ -144,7 +144,7 @@ test('job 2: expanding or collapsing a project shows or hides its sub-projects a
     }
 });
 
-test('job 3: dragging an item or its end edge moves it and stores the new dates and project', async () => {
+test('dragging an item or its end edge moves it and stores the new dates and project', async () => {
     for (const kind of kinds) {
         await open(kind);
         const { projects, items } = store(kind), review = items.find(i => i.id == 2), byId = Object.fromEntries(projects.map(p => [p.id, p]));
@@ -172,7 +172,7 @@ test('job 3: dragging an item or its end edge moves it and stores the new dates 
     }
 });
 
-test('job 4: the project menu sets the colour, adds and deletes projects, refuses to delete a parent, opens the form', async () => {
+test('the project menu sets the colour, adds and deletes projects, refuses to delete a parent, opens the form', async () => {
     for (const kind of kinds) {
         await open(kind);
         const color = project(kind, 6).color == '#C0C0FF' ? ['Green', '#C0FFC0'] : ['Blue', '#C0C0FF'];
@@ -204,7 +204,7 @@ test('job 4: the project menu sets the colour, adds and deletes projects, refuse
     }
 });
 
-test('job 5: the item menu sets the colour, toggles important and busy, opens the form and deletes the item', async () => {
+test('the item menu sets the colour, toggles important and busy, opens the form and deletes the item', async () => {
     for (const kind of kinds) {
         await open(kind);
         const pt = await cell(name(kind, 6), 31);
@@ -227,7 +227,7 @@ test('job 5: the item menu sets the colour, toggles important and busy, opens th
     }
 });
 
-test('job 6: the grid menu adds an item of N days at the clicked time and project, or opens the new-item form there', async () => {
+test('the grid menu adds an item of N days at the clicked time and project, or opens the new-item form there', async () => {
     for (const kind of kinds) {
         await open(kind);
         const pt = await cell(name(kind, 5), 30), day = new Date(await firstDay() + 30 * 864e5).toISOString().slice(0, 19).replace('T', ' ');
@@ -242,7 +242,7 @@ test('job 6: the grid menu adds an item of N days at the clicked time and projec
     }
 });
 
-test('job 9: the next and previous page buttons move the time window', async () => {
+test('the next and previous page buttons move the time window', async () => {
     for (const kind of kinds) {
         await open(kind);
         const first = await firstDay(), review = item(kind, 2);
@@ -257,7 +257,7 @@ test('job 9: the next and previous page buttons move the time window', async () 
     }
 });
 
-test('job 10: "Load default data" replaces the XML plan with the default one', async () => {
+test('"Load default data" replaces the XML plan with the default one', async () => {
     await open('xml');
     await callback(() => row(name('xml', 7)).locator('xpath=..').locator('img').click());
     const defaults = store('xml', new URL('DefaultsProjectsPlanner.xml', appData));
