@@ -1,6 +1,6 @@
 // Scheduler client: draws the plan from the state Load receives and sends the user's actions to the
-// server as events. The generated code before this file has already
-// added Load/Serialize to these prototypes, so they are declared here and only extended.
+// server as events. The generated code before this file has already added Load/Serialize to these
+// prototypes, so they are declared here and only extended.
 function Scheduler() { GoControl.call(this); }
 function ResourceRow() {}
 function ResourceColumn() {}
